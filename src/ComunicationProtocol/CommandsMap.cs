@@ -13,13 +13,12 @@ namespace ComunicationProtocol
         static int command = 1;
         static Dictionary<string, int> inverseStateMap;
         /// <summary>
-        /// These four use a non-breaking space (U+00A0) between words, so input with an ordinary
-        /// space will not match them.
+        /// The trailing space keeps "SET OPTIONS " from matching this prefix.
         /// </summary>
-        static string SET_OPTION2 = "SET\u00A0OPTION";
-        static string CLEAR_PHOTO2 = "CLEAR\u00A0PHOTO";
-        static string CLEAR_DATA2 = "CLEAR\u00A0DATA";
-        static string CLEAR_LOG2 = "CLEAR\u00A0LOG";
+        static string SET_OPTION2 = "SET OPTION ";
+        static string CLEAR_PHOTO2 = "CLEAR PHOTO";
+        static string CLEAR_DATA2 = "CLEAR DATA";
+        static string CLEAR_LOG2 = "CLEAR LOG";
         static string REBOOT2 = "REBOOT";
         static string CHECK2 = "CHECK";
         static string INFO2 = "INFO";

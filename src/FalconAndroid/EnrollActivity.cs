@@ -11,7 +11,7 @@ namespace FalconAndroid
     using Android.Content;
     using Android.Views;
     using Android.Views.InputMethods;
-    using static FalconApplication;
+    using FalconApplication;
 
     [Activity(Label = "Enroll")]
     public class EnrollActivity : Activity

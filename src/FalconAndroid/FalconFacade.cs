@@ -2,7 +2,6 @@ using System;
 using FalconMobile.webConnection;
 using Plugin.Media.Abstractions;
 using NLog;
-using FalconMobile.ComunicationProtocol;
 using Newtonsoft.Json.Linq;
 using SynchronizationProtocol;
 using System.Globalization;

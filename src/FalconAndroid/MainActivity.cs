@@ -23,7 +23,7 @@ using NLog;
 
 namespace FalconAndroid
 {
-    using static FalconApplication;
+    using FalconApplication;
 
     [Activity(Label = "Falcon Mobile", MainLauncher = true, Icon = "@drawable/icon", Theme = "@style/AppTheme")]
     public class MainActivity : AppCompatActivity

@@ -2,7 +2,6 @@ using System;
 using NLog;
 using SQLite;
 using SQLitePCL;
-using Model.Persistence;
 using System.Linq.Expressions;
 using System.Collections.Generic;
 using Linq = System.Linq.Enumerable;
@@ -789,7 +788,7 @@ namespace Model
             lock (locker)
             {
                 var start = DateTime.Now;
-                var reterno = database.Table<T>().Delete();
+                var reterno = database.DeleteAll<T>();
                 if (logger.IsDebugEnabled)
                 {
                     var table = typeof(T).Name;

@@ -46,11 +46,10 @@ namespace Model
                 Directory.CreateDirectory(libraryPath);
             }
 
-            // The second argument stores DateTime values as ticks.
-            var connectionString = new SQLiteConnectionString(path, true, "DB_KEY_PLACEHOLDER");
             // FullMutex plus the locking connection let several threads share this one static
-            // connection.
-            conn = new SQLiteConnectionWithLock(connectionString, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.FullMutex);
+            // connection. The third argument stores DateTime values as ticks.
+            var connectionString = new SQLiteConnectionString(path, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create | SQLiteOpenFlags.FullMutex, true, "DB_KEY_PLACEHOLDER");
+            conn = new SQLiteConnectionWithLock(connectionString);
             // The key is applied again on the open connection before any table is read.
             conn.Query<int>("PRAGMA key=DB_KEY_PLACEHOLDER");
 

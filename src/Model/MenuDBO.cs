@@ -1,4 +1,3 @@
-using DB;
 using NLog;
 using System.Collections.Generic;
 

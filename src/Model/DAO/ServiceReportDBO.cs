@@ -1,6 +1,4 @@
-using FalconFacadeOpenApi;
 using Model;
-using NAIFacade;
 
 namespace Model.DAO
 {
