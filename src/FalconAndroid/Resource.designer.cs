@@ -317,6 +317,28 @@ namespace FalconAndroid {
 			
 			public const int white = 2131165449;
 			
+			public const int BGLabel1 = 2131165450;
+			
+			public const int connection = 2131165451;
+			
+			public const int enviado = 2131165452;
+			
+			public const int FalconApp = 2131165453;
+			
+			public const int fclouddev25 = 2131165454;
+			
+			public const int ic_fonts = 2131165455;
+			
+			public const int icsdlogo = 2131165456;
+			
+			public const int mic = 2131165457;
+			
+			public const int procesar = 2131165458;
+			
+			public const int red_dot = 2131165459;
+			
+			public const int stop = 2131165460;
+			
 			static Drawable() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -873,12 +895,254 @@ namespace FalconAndroid {
 			
 			public const int zip_debug = 2131230992;
 			
+			public const int btn_accept = 2131230993;
+			
+			public const int btn_cancel = 2131230994;
+			
+			public const int buttonRecord = 2131230995;
+			
+			public const int employeeListView = 2131230996;
+			
+			public const int employName = 2131230997;
+			
+			public const int etSearchEmployee = 2131230998;
+			
+			public const int falconcloud = 2131230999;
+			
+			public const int fingerbutton = 2131231000;
+			
+			public const int help = 2131231001;
+			
+			public const int idPerson = 2131231002;
+			
+			public const int imgLVOk = 2131231003;
+			
+			public const int imgLVUser = 2131231004;
+			
+			public const int layout_password = 2131231005;
+			
+			public const int layout_voice = 2131231006;
+			
+			public const int lstAttendances = 2131231007;
+			
+			public const int menuAbout = 2131231008;
+			
+			public const int menuDeleteDatabase = 2131231009;
+			
+			public const int menuLog = 2131231010;
+			
+			public const int menuMain = 2131231011;
+			
+			public const int menuSetup = 2131231012;
+			
+			public const int menuUpdate = 2131231013;
+			
+			public const int menuUploadLogFile = 2131231014;
+			
+			public const int passwordbutton = 2131231015;
+			
+			public const int phrase = 2131231016;
+			
+			public const int policy_text = 2131231017;
+			
+			public const int responseTv = 2131231018;
+			
+			public const int soporte = 2131231019;
+			
+			public const int swipe2 = 2131231020;
+			
+			public const int swipeRefreshLayoutID = 2131231021;
+			
+			public const int txtEMPasswordLV = 2131231022;
+			
+			public const int txtLVHours = 2131231023;
+			
+			public const int txtLVIdNum = 2131231024;
+			
+			public const int txtLVName = 2131231025;
+			
+			public const int voicebutton = 2131231026;
+			
 			static Id() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
 			
 			private Id() {
 			}
+		}
+		
+		public partial class String {
+			
+			public const int att_saved = 2131624085;
+			
+			public const int attError1 = 2131624086;
+			
+			public const int attError2 = 2131624087;
+			
+			public const int attError4 = 2131624088;
+			
+			public const int attPhotoRequired = 2131624089;
+			
+			public const int cannot_get_location = 2131624090;
+			
+			public const int check_enroll_fail = 2131624091;
+			
+			public const int check_network = 2131624092;
+			
+			public const int CheckingRegisteredUser = 2131624093;
+			
+			public const int CheckInternetConn = 2131624094;
+			
+			public const int CommitRequest = 2131624095;
+			
+			public const int DeviceNoFound = 2131624096;
+			
+			public const int DeviceNoValid = 2131624097;
+			
+			public const int Enter_code = 2131624098;
+			
+			public const int gps_device_verify = 2131624099;
+			
+			public const int gps_disabled = 2131624100;
+			
+			public const int location_disabled = 2131624101;
+			
+			public const int LocationGranted = 2131624102;
+			
+			public const int msg_eth_error = 2131624103;
+			
+			public const int msg_gps = 2131624104;
+			
+			public const int no_camera_avaiable = 2131624105;
+			
+			public const int no_voice_message = 2131624106;
+			
+			public const int NoNetwork = 2131624107;
+			
+			public const int not_connected = 2131624108;
+			
+			public const int not_connected_described = 2131624109;
+			
+			public const int not_msg_again_log = 2131624110;
+			
+			public const int not_msg_picture_file = 2131624111;
+			
+			public const int ok = 2131624112;
+			
+			public const int send_att_ok = 2131624113;
+			
+			public const int SendingRequest = 2131624114;
+			
+			public const int UserExists = 2131624115;
+			
+			public const int UserVerified = 2131624116;
+			
+			public const int verify_not_working = 2131624117;
+			
+			public const int VerifyingCode = 2131624118;
+			
+			public const int VerifyingNumber = 2131624119;
+			
+			public const int voice_message = 2131624120;
+			
+			public const int VoiceSessionError = 2131624121;
+			
+		}
+		
+		public partial class Styleable {
+			
+			public static int[] ActionBar;
+			
+			public static int[] ActionBarLayout;
+			
+			public static int[] ActionMenuItemView;
+			
+			public static int[] ActionMenuView;
+			
+			public static int[] ActionMode;
+			
+			public static int[] ActivityChooserView;
+			
+			public static int[] AlertDialog;
+			
+			public static int[] AnimatedStateListDrawableCompat;
+			
+			public static int[] AnimatedStateListDrawableItem;
+			
+			public static int[] AnimatedStateListDrawableTransition;
+			
+			public static int[] AppCompatImageView;
+			
+			public static int[] AppCompatSeekBar;
+			
+			public static int[] AppCompatTextHelper;
+			
+			public static int[] AppCompatTextView;
+			
+			public static int[] AppCompatTheme;
+			
+			public static int[] ButtonBarLayout;
+			
+			public static int[] ColorStateListItem;
+			
+			public static int[] CompoundButton;
+			
+			public static int[] CoordinatorLayout;
+			
+			public static int[] CoordinatorLayout_Layout;
+			
+			public static int[] DrawerArrowToggle;
+			
+			public static int[] FontFamily;
+			
+			public static int[] FontFamilyFont;
+			
+			public static int[] GradientColor;
+			
+			public static int[] GradientColorItem;
+			
+			public static int[] LinearLayoutCompat;
+			
+			public static int[] LinearLayoutCompat_Layout;
+			
+			public static int[] ListPopupWindow;
+			
+			public static int[] LoadingImageView;
+			
+			public static int[] MenuGroup;
+			
+			public static int[] MenuItem;
+			
+			public static int[] MenuView;
+			
+			public static int[] PopupWindow;
+			
+			public static int[] PopupWindowBackgroundState;
+			
+			public static int[] RecycleListView;
+			
+			public static int[] SearchView;
+			
+			public static int[] SignInButton;
+			
+			public static int[] Spinner;
+			
+			public static int[] StateListDrawable;
+			
+			public static int[] StateListDrawableItem;
+			
+			public static int[] SwitchCompat;
+			
+			public static int[] TextAppearance;
+			
+			public static int[] Toolbar;
+			
+			public static int[] View;
+			
+			public static int[] ViewBackgroundHelper;
+			
+			public static int[] ViewStubCompat;
+			
 		}
 		
 		public class Integer {
@@ -1055,6 +1319,22 @@ namespace FalconAndroid {
 			
 			public const int Verify = 2131427390;
 			
+			public const int AboutLayout = 2131427391;
+			
+			public const int activity_employ = 2131427392;
+			
+			public const int activity_enroll = 2131427393;
+			
+			public const int activity_main = 2131427394;
+			
+			public const int EmployeeList = 2131427395;
+			
+			public const int listview_item_attendance = 2131427396;
+			
+			public const int listview_item_certificate = 2131427397;
+			
+			public const int TermsAndConditionsView = 2131427398;
+			
 			static Layout() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -1067,6 +1347,8 @@ namespace FalconAndroid {
 			
 			public const int action_menu = 2131492864;
 			
+			public const int menu_main = 2131492865;
+			
 			static Menu() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -1078,6 +1360,8 @@ namespace FalconAndroid {
 		public class Raw {
 			
 			public const int attendanceok = 2131558400;
+			
+			public const int camerashoot = 2131558401;
 			
 			static Raw() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
