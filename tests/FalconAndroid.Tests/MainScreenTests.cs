@@ -1,0 +1,94 @@
+using Android.OS;
+using FalconMobile.webConnection;
+using Model;
+using StandIn;
+using Xunit;
+
+namespace FalconAndroid.Tests
+{
+    /// <summary>
+    /// First start, the main screen, its menu and the device checks (issue 3).
+    /// </summary>
+    public class MainScreenTests : AppTest
+    {
+        [Fact]
+        public void FirstStartSavesThePhoneDeviceThenAsksForTheTerms()
+        {
+            phone.Start();
+            Assert.Contains("dialog DeviceCreate", phone.Screen());
+            Run("type txtEnterpriseInitials demo");
+            Assert.Contains("dialog TermsAndConditions", Run("tap btnDialogContinue"));
+
+            Device device = Db.GetFirstDevice();
+            Assert.Equal("demo.attendance-server.example", device.ip_address);
+            Assert.Equal("443", device.ip_port);
+            Assert.Equal(2, device.device_model);
+            Assert.Equal("F", Db.GetConfigParemeterValue("TermsAndConditions", null));
+
+            Assert.DoesNotContain("dialog", Run("tap btn_accept"));
+            Assert.Equal("T", Db.GetConfigParemeterValue("TermsAndConditions", null));
+        }
+
+        [Fact]
+        public void MenuReopensSetupTurnsOnTheDebugLogAndShowsAbout()
+        {
+            SetUp();
+            string serial = Db.GetFirstDevice().identification;
+            Assert.Contains("deviceSerialNumber: " + serial, Run("menu menuSetup"));
+            Run("type txtEnterpriseInitials x", "tap btnDialogContinue");
+            Assert.Equal("demox.attendance-server.example", Db.GetFirstDevice().ip_address);
+            Assert.Single(Db.GetDevices());
+
+            Run("menu menuLog");
+            Assert.True(WebConnectionBase.isLogActive());
+            WebConnectionBase.StartTime = null;
+
+            string about = Run("menu menuAbout");
+            Assert.Contains("AboutActivity", about);
+            Assert.Contains("1.8.5.0", about);
+        }
+
+        [Fact]
+        public void AttendanceListPagesTenMarksAtATimeAndWrapsToTheFirstPage()
+        {
+            SetUp();
+            for (int i = 0; i < 25; i++)
+            {
+                Db.SaveAttendance(new Attendance { time = "2026-12-01 08:" + i.ToString("00") + ":00", processed = i < 20 ? "T" : "F" });
+            }
+            Assert.Contains("0: Pag 1/3 Marc 20/25", Run("refresh swipe2"));
+            Assert.Contains("0: Pag 2/3", Run("swipe lstAttendances left"));
+            string last = Run("swipe lstAttendances left");
+            Assert.Contains("lstAttendances: 6 rows", last);
+            Assert.Contains("0: Pag 1/3", Run("swipe lstAttendances left"));
+        }
+
+        [Fact]
+        public void AMockLocationAppOrARootedPhoneDisablesVerify()
+        {
+            foreach (string app in new[] { "com.fake.gps", "com.samsung.gps" })
+            {
+                Phone.InstalledApps[app] = new List<string> { "android.permission.ACCESS_MOCK_LOCATION" };
+            }
+            SetUp();
+            string output = Run("tap btnEnroll", "type etNumber 321", "tap btnCheck");
+            Assert.Contains("[toast] " + Host.GetString(Resource.String.DeviceNoValid) + " com.fake.gps", output);
+            Assert.Contains("btnVerify: Marcar Asistencia (disabled)", phone.Screen());
+
+            string reason;
+            Assert.True(AndroidCommon.AreThereMockPermissionApps(EmployApp.Current, null, out reason));
+            Assert.Equal("com.fake.gps", reason);
+            Assert.False(AndroidCommon.isDeviceRooted(out reason));
+            Build.Tags = "test-keys";
+            try
+            {
+                Assert.True(AndroidCommon.isDeviceRooted(out reason));
+                Assert.Equal("test-keys", reason);
+            }
+            finally
+            {
+                Build.Tags = "release-keys";
+            }
+        }
+    }
+}
