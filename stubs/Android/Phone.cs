@@ -1,14 +1,23 @@
 // Stand-in: the phone's own state (network, GPS, fingerprint reader, camera, microphone,
 // installed apps) that the launcher commands and tests set and the plug-in stand-ins read, and
 // the one place where everything the phone shows (toasts, dialogs, notifications, sounds,
-// activity starts) is reported.
+// activity starts) is reported. Its network is the default proxy of every HTTP client in the
+// process: while it is off, each request the app makes is refused, as on a phone with no connection.
 using System;
 using System.Collections.Generic;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
 
 namespace StandIn
 {
     public static class Phone
     {
+        static Phone()
+        {
+            HttpClient.DefaultProxy = WebRequest.DefaultWebProxy = new Network();
+        }
+
         /// <summary>Connected to a network (launcher: network on|off).</summary>
         public static bool NetworkOn = true;
 
@@ -44,6 +53,25 @@ namespace StandIn
             CameraFile = null;
             MicFile = null;
             InstalledApps.Clear();
+        }
+
+        /// <summary>Goes direct while NetworkOn; else to a local port that is bound but never listens, so the connection is refused.</summary>
+        private class Network : IWebProxy
+        {
+            private readonly Socket closed = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            private readonly Uri refused;
+
+            public Network()
+            {
+                closed.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+                refused = new Uri("http://" + closed.LocalEndPoint);
+            }
+
+            public ICredentials Credentials { get; set; }
+
+            public Uri GetProxy(Uri destination) => refused;
+
+            public bool IsBypassed(Uri host) => NetworkOn;
         }
     }
 }

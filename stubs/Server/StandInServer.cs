@@ -2,9 +2,11 @@
 // biometrics service (Voice.cs) and the iclock push server (IClock.cs), all on one HTTPS port.
 // Every answer is computed from enterprise.json and from what the app has sent; each event a
 // person wants to follow is printed as one console line.
+using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.Encodings.Web;
 using System.Text.Json;
+using System.Text.Json.Serialization;
 using Microsoft.AspNetCore.Http.Features;
 
 namespace StandIn
@@ -23,13 +25,15 @@ namespace StandIn
         /// <summary>
         /// Starts the server on https://localhost:{port} with the data file (default: the
         /// enterprise.json shipped beside this assembly) and returns it running; stop it with
-        /// StopAsync or DisposeAsync. Each call has its own state.
+        /// StopAsync or DisposeAsync. What it is sent is kept in the state file (default: state.json
+        /// beside the uploads folder), read at start and written after each change.
         /// </summary>
-        public static async Task<WebApplication> StartAsync(int port = 443, string dataFile = null)
+        public static async Task<WebApplication> StartAsync(int port = 443, string dataFile = null, string stateFile = null)
         {
             string home = AppContext.BaseDirectory;
             dataFile = Path.GetFullPath(dataFile ?? Path.Combine(home, "enterprise.json"));
-            State state = new State(dataFile, Path.Combine(ProjectDir() ?? Path.GetDirectoryName(dataFile), "uploads"));
+            string folder = ProjectDir() ?? Path.GetDirectoryName(dataFile);
+            State state = new State(dataFile, Path.Combine(folder, "uploads"), Path.GetFullPath(stateFile ?? Path.Combine(folder, "state.json")));
 
             X509Certificate2 pem = X509Certificate2.CreateFromPemFile(Path.Combine(home, "cert.pem"), Path.Combine(home, "key.pem"));
             X509Certificate2 cert = X509CertificateLoader.LoadPkcs12(pem.Export(X509ContentType.Pkcs12), null);
@@ -39,11 +43,19 @@ namespace StandIn
             builder.Services.Configure<FormOptions>(o => o.ValueLengthLimit = int.MaxValue);
             builder.WebHost.ConfigureKestrel(k => k.ListenLocalhost(port, l => l.UseHttps(cert)));
             WebApplication app = builder.Build();
+            app.Use(async (context, next) =>
+            {
+                await next();
+                lock (state)
+                {
+                    state.Save();
+                }
+            });
             Cloud.Map(app, state);
             Voice.Map(app, state);
             IClock.Map(app, state);
             await app.StartAsync();
-            Console.WriteLine($"Stand-in server '{state.Data.server}' on https://localhost:{port} (data {dataFile})");
+            Console.WriteLine($"Stand-in server '{state.Data.server}' on https://localhost:{port} (data {dataFile}, state {state.StateFile})");
             return app;
         }
 
@@ -97,7 +109,10 @@ namespace StandIn
         }
     }
 
-    /// <summary>Everything the server has been sent, kept in memory. Lock it while using it.</summary>
+    /// <summary>
+    /// Everything the server has been sent: its public fields but Data and the paths, kept in the
+    /// state file across restarts. Lock it while using it.
+    /// </summary>
     internal class State
     {
         public static readonly JsonSerializerOptions Json = new JsonSerializerOptions
@@ -106,8 +121,13 @@ namespace StandIn
             Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping
         };
 
-        public readonly Enterprise Data;
-        public readonly string UploadDir;
+        private static readonly JsonSerializerOptions Kept = new JsonSerializerOptions(Json) { IncludeFields = true, WriteIndented = true };
+
+        [JsonIgnore] public readonly Enterprise Data;
+        [JsonIgnore] public readonly string UploadDir;
+        [JsonIgnore] public readonly string StateFile;
+        private string saved;
+
         public readonly Dictionary<string, string> SentCodes = new Dictionary<string, string>();          // phone -> code sent by SMS
         public readonly Dictionary<string, string> RegisteredCodes = new Dictionary<string, string>();    // PIN -> code registered with
         public readonly List<string> Marks = new List<string>();
@@ -120,11 +140,37 @@ namespace StandIn
         public readonly Dictionary<string, List<string>> Uploads = new Dictionary<string, List<string>>(); // "SN/TABLE" -> lines
         public int NextId = 1;
 
-        public State(string dataFile, string uploadDir)
+        public State(string dataFile, string uploadDir, string stateFile)
         {
             JsonSerializerOptions read = new JsonSerializerOptions { ReadCommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true };
             Data = JsonSerializer.Deserialize<Enterprise>(File.ReadAllText(dataFile), read);
             UploadDir = uploadDir;
+            StateFile = stateFile;
+            if (File.Exists(StateFile))
+            {
+                saved = File.ReadAllText(StateFile);
+                JsonElement root = JsonDocument.Parse(saved).RootElement;
+                foreach (FieldInfo field in typeof(State).GetFields().Where(f => !f.IsStatic && f.GetCustomAttribute<JsonIgnoreAttribute>() == null))
+                {
+                    if (root.TryGetProperty(field.Name, out JsonElement value))
+                    {
+                        field.SetValue(this, value.Deserialize(field.FieldType, Kept));
+                    }
+                }
+            }
+        }
+
+        /// <summary>Writes the state file when anything has changed since it was last written or read.</summary>
+        public void Save()
+        {
+            string json = JsonSerializer.Serialize(this, Kept);
+            if (json != saved)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(StateFile));
+                File.WriteAllText(StateFile + ".new", json);
+                File.Move(StateFile + ".new", StateFile, true);
+                saved = json;
+            }
         }
 
         public static string Digits(string phone)

@@ -10,23 +10,33 @@ using Xunit;
 namespace FalconAndroid.Tests
 {
     /// <summary>
-    /// The server stand-in on port 443 for the whole run; what it prints is kept.
+    /// The server stand-in on port 443 for the whole run, with a state file of its own; what it
+    /// prints is kept.
     /// </summary>
     public class ServerFixture : IAsyncLifetime
     {
         private static readonly StringBuilder printed = new StringBuilder();
-        public WebApplication Server { get; private set; }
+        private static readonly string stateFile = Path.Combine(Path.GetTempPath(), "falcon-server-" + Guid.NewGuid().ToString("N") + ".json");
+        private static WebApplication server;
 
-        public async Task InitializeAsync()
+        public Task InitializeAsync()
         {
             var console = Console.Out;
             Console.SetOut(new TeeWriter(console, printed));
-            Server = await StandInServer.StartAsync(443);
+            Restart();
+            return Task.CompletedTask;
         }
 
         public async Task DisposeAsync()
         {
-            await Server.DisposeAsync();
+            await server.DisposeAsync();
+        }
+
+        /// <summary>Stops the server if it runs, then starts it on the same state file (and the given enterprise file).</summary>
+        public static void Restart(string dataFile = null)
+        {
+            server?.DisposeAsync().AsTask().Wait();
+            server = StandInServer.StartAsync(443, dataFile, stateFile).Result;
         }
 
         public static string Printed

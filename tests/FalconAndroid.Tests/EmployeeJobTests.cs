@@ -24,7 +24,7 @@ namespace FalconAndroid.Tests
         }
 
         [Fact]
-        public void AKnownPhoneIsEnrolledWithItsSmsCodeAndMarksByPassword()
+        public void AKnownPhoneIsEnrolledWithItsSmsCodeAndMarksByPasswordAfterAServerRestart()
         {
             SetUp();
             Assert.Contains("[activity] MainActivity", Enrol("3004445566"));
@@ -32,6 +32,8 @@ namespace FalconAndroid.Tests
             Assert.Equal("Carlos", carlos.name);
             Assert.Equal("102", carlos.device_user_id);
 
+            // The server keeps the phone's registration across a restart.
+            ServerFixture.Restart();
             Run("tap btnVerify", "type passwordText clav");
             Assert.Contains("[toast] Password Incorrecto", Run("key passwordText enter"));
             Assert.Empty(Db.GetAttendance());

@@ -81,26 +81,23 @@ namespace FalconAndroid.Tests
         }
 
         [Fact]
-        public void AMarkMadeWithTheServerDownIsSentLaterThenTheSyncServiceStops()
+        public void AMarkMadeWithoutNetworkIsSentOnceItIsBackThenTheSyncServiceStops()
         {
             SetUp();
             Enrol("3004445566");
-            Device device = Db.GetFirstDevice();
-            device.ip_address = "localhost:1";
-            Db.UpdateDevice(device);
-            Run("tap btnVerify");
+            Run("network off", "tap btnVerify");
             Assert.Contains("[toast] " + Host.GetString(Resource.String.att_saved), Run("type passwordText clave"));
+            Assert.Contains("<procesar>", Run("back"));
             Assert.Equal("F", Db.GetAttendance().Single().processed);
             Type syncAtt = typeof(FalconFacade).Assembly.GetType("FalconAndroid.SyncAttService");
             Assert.True(Host.IsServiceRunning(syncAtt));
 
-            device.ip_address = "localhost";
-            Db.UpdateDevice(device);
-            FalconFacade.Instance.isServerConfigured();
+            Run("network on");
             var services = (Dictionary<Type, Android.App.Service>)typeof(Host).GetField("services", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             MethodInfo tick = syncAtt.GetMethod("HandleTimerCallback", BindingFlags.NonPublic | BindingFlags.Instance);
             tick.Invoke(services[syncAtt], new object[] { null });
             WaitUntil(() => Db.GetNotProcessedAttCount() == 0);
+            Assert.Contains("PIN 102 Carlos Pérez at " + Db.GetAttendance().Single().time, ServerFixture.Printed);
             Assert.True(Host.IsServiceRunning(syncAtt));
             WaitUntil(() => !(bool)syncAtt.GetField("isRunning", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(services[syncAtt]));
             tick.Invoke(services[syncAtt], new object[] { null });
