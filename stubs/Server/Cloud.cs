@@ -50,28 +50,32 @@ namespace StandIn
                 return Results.Ok();
             });
 
-            app.MapPost("/site_{server}_ph/iclock/att/{action}", async (string server, string action, HttpRequest r) =>
+            // The default cloud (a push device has no enrolment that names the site) has no site prefix.
+            foreach (string pattern in new[] { "/site_{server}_ph/iclock/att/{action}", "/iclock/att/{action}" })
             {
-                if (server != s.Data.server)
+                app.MapPost(pattern, async (string action, HttpRequest r) =>
                 {
-                    return Results.NotFound();
-                }
-                IFormCollection f = await State.Form(r);
-                lock (s)
-                {
-                    switch (action)
+                    if (r.RouteValues.TryGetValue("server", out object server) && (string)server != s.Data.server)
                     {
-                        case "register":
-                            return Register(s, f["phone_number"]);
-                        case "registerCode":
-                            return RegisterCode(s, f);
-                        case "attRecord":
-                            return AttRecord(s, f);
-                        default:
-                            return Results.NotFound();
+                        return Results.NotFound();
                     }
-                }
-            });
+                    IFormCollection f = await State.Form(r);
+                    lock (s)
+                    {
+                        switch (action)
+                        {
+                            case "register":
+                                return Register(s, f["phone_number"]);
+                            case "registerCode":
+                                return RegisterCode(s, f);
+                            case "attRecord":
+                                return AttRecord(s, f);
+                            default:
+                                return Results.NotFound();
+                        }
+                    }
+                });
+            }
 
             app.MapPost("/site_{server}_ph/index.php", async (string server, HttpRequest r) =>
             {

@@ -81,6 +81,7 @@ namespace FalconAndroid.Tests
             // A new phone gets a new app process: the facade's cached settings and session go.
             typeof(FalconFacade).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             SyncDeviceThread.infoSuccess = false;
+            FalconMobile.webConnection.WebConnectionBase.CLOUDTIME = "https://attendance-cloud.example";
             phone = new Shell(Path.Combine(Path.GetTempPath(), "falcon-app-" + Guid.NewGuid().ToString("N")));
         }
 

@@ -47,10 +47,12 @@ namespace FalconAndroid.Tests
                 WaitUntil(() => Db.GetEmployByDeviceUserId("101").processed == "T" && ServerFixture.Printed.Contains("OPERLOG"));
 
                 Run("menu menuAbout", "back", "tap btnVerify", "row employeeListView 2 tap imgLVOk");
-                // The cloud is not set up on a push device: the mark is saved and goes up as ATTLOG.
-                Assert.Contains("[toast] " + Host.GetString(Resource.String.att_saved), Run("type passwordText clave"));
-                WaitUntil(() => Db.GetAttendance().Single().processed == "T");
-                Assert.Contains("ATTLOG", ServerFixture.Printed);
+                // No enrolment names a cloud on a push device: the mark goes to the default one, and
+                // up as ATTLOG when the server asks for the table again.
+                Assert.Contains("[toast] " + Host.GetString(Resource.String.send_att_ok), Run("type passwordText clave"));
+                Assert.Matches("PIN 102 Carlos Pérez at " + Db.GetAttendance().Single().time + " .* device=" + device.identification, ServerFixture.Printed);
+                Queue(device.identification, "DATA QUERY tablename=transaction");
+                WaitUntil(() => ServerFixture.Printed.Contains("Upload ATTLOG from " + device.identification + ": 102 "));
 
                 Queue(device.identification, "CLEAR LOG");
                 WaitUntil(() => Db.GetCount<Attendance>() == 0);
