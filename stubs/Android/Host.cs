@@ -212,12 +212,16 @@ namespace StandIn
             }
         }
 
+        /// <summary>Raised for each exception that escapes the app's code on the UI thread, as a crash would.</summary>
+        public static event Action<Exception> Crashed;
+
         public static void ReportError(Exception e)
         {
             while (e is TargetInvocationException && e.InnerException != null)
             {
                 e = e.InnerException;
             }
+            Crashed?.Invoke(e);
             var method = new StackTrace(e).GetFrames()?.Select(f => f.GetMethod()).FirstOrDefault(m => m?.DeclaringType != null);
             string where = method == null ? "" : " (at " + method.DeclaringType.Name + "." + method.Name + ")";
             Phone.Show("[error] " + e.GetType().Name + ": " + e.Message + where);

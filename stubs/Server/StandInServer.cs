@@ -1,5 +1,6 @@
 // Stand-in for the servers the attendance app talks to: the attendance cloud (Cloud.cs), the voice
-// biometrics service (Voice.cs) and the iclock push server (IClock.cs), all on one HTTPS port.
+// biometrics service (Voice.cs), the iclock push server (IClock.cs) and the app's store page
+// (Store.cs), all on one HTTPS port.
 // Every answer is computed from enterprise.json and from what the app has sent; each event a
 // person wants to follow is printed as one console line.
 using System.Reflection;
@@ -54,6 +55,7 @@ namespace StandIn
             Cloud.Map(app, state);
             Voice.Map(app, state);
             IClock.Map(app, state);
+            Store.Map(app, state);
             await app.StartAsync();
             Console.WriteLine($"Stand-in server '{state.Data.server}' on https://localhost:{port} (data {dataFile}, state {state.StateFile})");
             return app;
@@ -81,6 +83,7 @@ namespace StandIn
         public string koalaConfiguration { get; set; }
         public string koalaEnterpriseId { get; set; }
         public string UpdateDB { get; set; }
+        public string storeVersion { get; set; }
         public Dictionary<string, string> deviceOptions { get; set; } = new Dictionary<string, string>();
         public List<DeviceUser> deviceUsers { get; set; } = new List<DeviceUser>();
         public List<Employee> employees { get; set; } = new List<Employee>();

@@ -49,6 +49,42 @@ namespace FalconAndroid.Tests
         }
 
         [Fact]
+        public void UpdateSearchOpensTheStorePageOnlyWhenItHoldsANewerVersion()
+        {
+            SetUp();
+            Run("menu menuUpdate");
+            WaitUntil(() => phone.Shown.Contains("[toast] FalconMobile Esta Actualizado a la Version 1.8.5.0"));
+            string newer = Path.GetTempFileName();
+            File.WriteAllText(newer, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "enterprise.json")).Replace("\"storeVersion\": \"1.8.5.0\"", "\"storeVersion\": \"1.9.0\""));
+            try
+            {
+                ServerFixture.Restart(newer);
+                Run("menu menuUpdate");
+                WaitUntil(() => phone.Shown.Contains("[open] http://play.google.com/store/apps/details?id=com.example.falconandroid"));
+            }
+            finally
+            {
+                ServerFixture.Restart();
+            }
+        }
+
+        [Fact]
+        public void ACrashIsReportedOnceOnTheNextStartWithAnApology()
+        {
+            SetUp("de mo");
+            Run("tap btnEnroll", "type etNumber 3004445566");
+            Assert.Contains("[error] UriFormatException", Run("tap btnCheck"));
+
+            var again = new Shell(phone.DataDir);
+            again.Start();
+            Assert.Contains("[toast] Pedimos disculpas. Estamos Trabajando para resolver los inconvenientes", again.Shown);
+            Assert.StartsWith("System.UriFormatException: ", Db.GetConfigParemeterValue("Exceptions", null));
+            var third = new Shell(phone.DataDir);
+            third.Start();
+            Assert.DoesNotContain("[toast] Pedimos disculpas. Estamos Trabajando para resolver los inconvenientes", third.Shown);
+        }
+
+        [Fact]
         public void AttendanceListPagesTenMarksAtATimeAndWrapsToTheFirstPage()
         {
             SetUp();

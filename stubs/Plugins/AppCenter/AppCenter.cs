@@ -1,10 +1,15 @@
 // Stand-in for the App Center SDK (Microsoft.AppCenter: analytics, crashes, distribute), a cloud
-// service that can't be had here: events, errors and log lines go to the app's log; there is
-// never a crash from the last session and never a release available.
+// service that can't be had here: events, errors and log lines go to the app's log. Once
+// AppCenter.Start has started Crashes, an exception that escapes the app's code (on the UI thread,
+// where the Android host reports it, or on any other thread) is recorded as the session's crash
+// report, its stack trace as text in a file of the app's files folder; the next start of the app
+// reports it, once. Distribute never has a release available.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using StandIn;
 
 namespace Microsoft.AppCenter
 {
@@ -22,6 +27,10 @@ namespace Microsoft.AppCenter
         public static void Start(string appSecret, params Type[] services)
         {
             Logger.Info("Start services=" + string.Join(",", services.Select(s => s.Name)));
+            if (services.Contains(typeof(Crashes.Crashes)))
+            {
+                Crashes.Crashes.Start();
+            }
         }
     }
 
@@ -87,17 +96,51 @@ namespace Microsoft.AppCenter.Crashes
 
     public static class Crashes
     {
+        /// <summary>The app (its Application) whose session records crashes, since Crashes started in it.</summary>
+        private static Android.App.Application session;
+        private static ErrorReport lastSession;
+
+        static Crashes()
+        {
+            Host.Crashed += Record;
+            AppDomain.CurrentDomain.UnhandledException += (sender, e) => Record(e.ExceptionObject as Exception);
+        }
+
         public static Func<ErrorReport, IEnumerable<ErrorAttachmentLog>> GetErrorAttachments { get; set; }
         public static Func<ErrorReport, bool> ShouldProcessErrorReport { get; set; }
 
+        private static string ReportFile => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "appcenter-crash.txt");
+
+        /// <summary>Takes the report that the last session of this app left, once for each start of the app.</summary>
+        internal static void Start()
+        {
+            if (session == Host.App)
+            {
+                return;
+            }
+            session = Host.App;
+            lastSession = File.Exists(ReportFile) ? new ErrorReport { StackTrace = File.ReadAllText(ReportFile) } : null;
+            File.Delete(ReportFile);
+        }
+
+        /// <summary>The session's first crash is its report.</summary>
+        private static void Record(Exception exception)
+        {
+            if (exception != null && session != null && session == Host.App && !File.Exists(ReportFile))
+            {
+                File.WriteAllText(ReportFile, exception.ToString());
+                AppCenter.Logger.Error(exception, "Crash recorded");
+            }
+        }
+
         public static Task<bool> HasCrashedInLastSessionAsync()
         {
-            return Task.FromResult(false);
+            return Task.FromResult(lastSession != null);
         }
 
         public static Task<ErrorReport> GetLastSessionCrashReportAsync()
         {
-            return Task.FromResult<ErrorReport>(null);
+            return Task.FromResult(lastSession);
         }
 
         public static void TrackError(Exception exception, IDictionary<string, string> properties = null, params ErrorAttachmentLog[] attachments)
