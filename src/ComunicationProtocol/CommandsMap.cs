@@ -148,13 +148,12 @@ namespace ComunicationProtocol
                         int behind = inverseState.LastIndexOf(' ');
                         if (behind != -1)
                         {
-                            // Replace removes every occurrence of the prefix, not only the leading
-                            // one, and matches case-sensitively even though StartsWith ignored
-                            // case.
-                            return parseLeft(inverseState.Substring(behind + 1) + str.Replace(inverseState, ""), inverseStateMap[inverseState], ",");
+                            // Only the leading prefix is cut, whatever its case; the same text
+                            // inside the data stays.
+                            return parseLeft(inverseState.Substring(behind + 1) + str.Substring(inverseState.Length), inverseStateMap[inverseState], ",");
                         }
                     }
-                    return parseLeft(str.Replace(inverseState, ""), inverseStateMap[inverseState]);
+                    return parseLeft(str.Substring(inverseState.Length), inverseStateMap[inverseState]);
                 }
             }
             return new ExecuteCommand(null, Command.UNKNOWN);
@@ -225,9 +224,9 @@ namespace ComunicationProtocol
         }
 
         /// <summary>
-        /// Blank pairs are skipped. Otherwise the text before the first '=' is the key and the text
-        /// between the first and second '=' is the value, so "a=b=c" stores "b". With no '=', the
-        /// whole pair becomes a key with an empty value.
+        /// Blank pairs are skipped. Otherwise the text before the first '=' is the key and the rest
+        /// is the value, so "a=b=c" stores "b=c". With no '=', the whole pair becomes a key with an
+        /// empty value.
         /// </summary>
         private static void extractNameValue(Dictionary<string, string> tableData, string kvPair)
         {
@@ -235,7 +234,7 @@ namespace ComunicationProtocol
             {
                 return;
             }
-            string[] kv = kvPair.Split('=');
+            string[] kv = kvPair.Split(new[] { '=' }, 2);
             string key = "", val = "";
             if (kv.Length >= 1)
             {

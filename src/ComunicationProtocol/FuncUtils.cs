@@ -65,8 +65,8 @@ namespace ComunicationProtocol {
 
 
         /// <summary>
-        /// Copies each public property whose name matches and whose destination type accepts the
-        /// source type. Other destination properties are left untouched.
+        /// Copies each public property whose name matches, whose destination can be written and whose
+        /// destination type accepts the source type. Other destination properties are left untouched.
         /// </summary>
         public static void CopyProperties(object objSource, object objDestination) {
             // If you need private members, set BindingFlags parameter.
@@ -74,7 +74,7 @@ namespace ComunicationProtocol {
 
             foreach (var sourceProperty in objSource.GetType().GetProperties()) {
                 foreach (var destProperty in destProperties) {
-                    if (destProperty.Name == sourceProperty.Name &&
+                    if (destProperty.Name == sourceProperty.Name && destProperty.CanWrite &&
                         destProperty.PropertyType.IsAssignableFrom(sourceProperty.PropertyType)) {
                         destProperty.SetValue(objDestination, sourceProperty.GetValue(objSource, new object[] { }), new object[] { });
 

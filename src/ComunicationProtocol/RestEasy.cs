@@ -228,6 +228,7 @@ namespace ComunicationProtocol {
             using (var httpClient = new HttpClient()) {
 
                 HttpContent content = new StringContent(data);
+                content.Headers.ContentType.MediaType = request;
                 using (var result2 = httpClient.PostAsync(urlP, content).Result) {
                     using (var content2 = result2.Content) {
                         FalconFacade.Instance.logDebug(urlP + " request:" + data, logger);
@@ -240,7 +241,7 @@ namespace ComunicationProtocol {
                     }
                 }
             }
-            return null;
+            return result;
         }
     }
 }

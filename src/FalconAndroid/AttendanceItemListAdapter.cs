@@ -85,6 +85,10 @@ namespace FalconAndroid
             txt = txt + " Empl " + peopleLabor + "/" + peopleCount;
             view.FindViewById<TextView>(Resource.Id.txtLVHours).Text = txt;
             view.FindViewById<TextView>(Resource.Id.txtLVHours).SetTextColor(Color.Rgb(38, 68, 201));
+            // A reused view may have shown a record, so its photo, status icon and name are cleared.
+            view.FindViewById<ImageView>(Resource.Id.imgLVUser).SetImageBitmap(null);
+            view.FindViewById<ImageView>(Resource.Id.imgLVOk).SetImageBitmap(null);
+            view.FindViewById<TextView>(Resource.Id.txtLVName).Text = "";
         }
         private void GetDataFromAtt(Attendance item, View view)
         {
@@ -93,6 +97,8 @@ namespace FalconAndroid
             view.FindViewById<TextView>(Resource.Id.txtLVHours).SetTextColor(Color.Black);
             view.FindViewById<TextView>(Resource.Id.txtLVHours).SetTypeface(Typeface.Monospace, TypefaceStyle.BoldItalic);
             view.FindViewById<TextView>(Resource.Id.txtLVHours).Text = item.time;
+            // A reused view may still show the photo of an earlier record, so it is cleared first.
+            view.FindViewById<ImageView>(Resource.Id.imgLVUser).SetImageBitmap(null);
             if (item.photo != null)
                 if (item.photo.Length > 100)
                 {

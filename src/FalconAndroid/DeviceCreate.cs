@@ -42,6 +42,11 @@ namespace FalconAndroid
             this.device = device;
         }
 
+        /// <summary>Used when Android restores the fragment, for example after a rotation.</summary>
+        public DeviceCreate() : this(MainDbModel.databaseManager?.GetFirstDevice())
+        {
+        }
+
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             base.OnCreateView(inflater, container, savedInstanceState);

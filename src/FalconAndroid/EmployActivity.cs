@@ -64,8 +64,6 @@ namespace FalconAndroid
                 // resolver is set before any plugin call.
                 CrossFingerprint.SetCurrentActivityResolver(() => this);
 
-                var available = await CrossFingerprint.Current.GetAvailabilityAsync();
-
                 // RequestWindowFeature has to come before SetContentView, or Android rejects the
                 // window feature.
                 RequestWindowFeature(WindowFeatures.NoTitle);
@@ -91,6 +89,10 @@ namespace FalconAndroid
 
                 initComponents();
                 createEvents();
+
+                // Awaited only after the screen is set up, because OnStart and OnResume run as
+                // soon as this method first waits.
+                var available = await CrossFingerprint.Current.GetAvailabilityAsync();
 
             }catch(Exception e)
             {
@@ -427,6 +429,11 @@ namespace FalconAndroid
                     // credential, when the availability check runs.
                     if (await CrossFingerprint.Current.IsAvailableAsync(true))
                     {
+                        // A mark may have succeeded while the check was awaited.
+                        if (isAttSuccess)
+                        {
+                            return;
+                        }
                         FalconFacade.Instance.CloudLogEvent("FingerEnabled", null);
                         fingerButton.Visibility = ViewStates.Visible;
                         FalconFacade.Instance.log("checkPrivilegdes Finger Button Shown verify_permissions=" + employ.verify_permissions, logger);
@@ -630,6 +637,7 @@ namespace FalconAndroid
                     // Code 1 appends the message and plays the camera shutter sound.
                     case 1:
                         responseTextView.Text = responseTextView.Text + "\n" + message;
+                        _player?.Release();
                         _player = MediaPlayer.Create(this, Resource.Raw.camerashoot);
                         _player.Start();
                         FalconFacade.Instance.log("CREATION_ATT", logger);
@@ -722,6 +730,12 @@ namespace FalconAndroid
         protected override async void OnResume()
         {
             base.OnResume();
+            // Without an employee record OnCreate stopped early, so there is nothing to check or
+            // start.
+            if (employ == null)
+            {
+                return;
+            }
             checkPrivilegdes();
 
             responseTextView.Text = "";
@@ -762,6 +776,12 @@ namespace FalconAndroid
             // button handler.
             FalconFacade.Instance.endSession();            
             gpsCamera.OnStop();
+            // OnStart builds a new recorder, so this one is stopped and let go.
+            recorder.AudioInputReceived -= Recorder_AudioInputReceived;
+            if (recorder.IsRecording)
+            {
+                _ = recorder.StopRecording(false);
+            }
             FalconApplication.Msg.Clear();
         }
 

@@ -167,8 +167,8 @@ namespace FalconAndroid
                 Person person = MainDbModel.databaseManager.GetPerson(id);
                 Msg.Send(context, "Verificando proveedor de localización", ToastLength.Long, logger);
                 Intent intent = new Intent(context, typeof(EmployActivity));
-                FalconFacade.Instance.log("posicion elegida = " + person.ID, logger);
-                intent.PutExtra("EmployID", person.ID);
+                FalconFacade.Instance.log("posicion elegida = " + id, logger);
+                intent.PutExtra("EmployID", id);
                 intent.PutExtra("Operation", EConstants.OP_VERIFY);
                 context.StartActivity(intent);
             };

@@ -162,6 +162,8 @@ namespace FalconAndroid
                 return;
             }
             JObject o = null;
+            // The fixed test entries below (123, 321 and 111) are built into debug builds only.
+#if DEBUG
             if (number.Text == "123")
             {
                 // Se Cracion Valores Constantes
@@ -196,7 +198,9 @@ namespace FalconAndroid
                 Android.Content.Intent intentM = new Android.Content.Intent(this, typeof(MainActivity));
                 StartActivity(intentM);
             }
-            else if (number.Text == "555")
+            else
+#endif
+            if (number.Text == "555")
             {
                 tvEnterNumber.Text = GetString(Resource.String.Enter_code);
                 btnCheck.Visibility = ViewStates.Gone;

@@ -112,7 +112,7 @@ namespace FalconAndroid
         public static byte[] compressLogs(bool delete = true)
         {
             getLogFileName(out string logPath, out string path);
-            var name = "export_" + DateTime.Now.ToString("yyyyMMddhhmmss") + ".log";
+            var name = "export_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".log";
             var fileBytes = File.ReadAllBytes(path);
             byte[] zipBytes;
 
@@ -372,13 +372,20 @@ namespace FalconAndroid
         {
             try
             {
-                var zip = compressLogs();
+                // The log is kept until the server has it, so a failed upload loses nothing.
+                var zip = compressLogs(false);
 
 
                 var device = MainDbModel.databaseManager.GetFirstDevice();
                 var fecha = DateTime.Now.ToString("yyyy-M-d-HH-mm-ss");
                 var nombre = device.identification + "_" + fecha + ".zip";
-                return await webConAsync.logZipWeb(zip, nombre).ConfigureAwait(false);
+                bool sent = await webConAsync.logZipWeb(zip, nombre).ConfigureAwait(false);
+                if (sent)
+                {
+                    getLogFileName(out string logPath, out string path);
+                    File.Delete(path);
+                }
+                return sent;
             }
             catch { }
             return false;

@@ -86,7 +86,7 @@ namespace FalconAndroid
 				var location = await Geolocator.GetLocation(TimeSpan.FromSeconds(30));
 				activity.RunOnUiThread(() =>
 				{
-					if (location.Status != GeolocationStatus.Available)
+					if (location == null || location.Status != GeolocationStatus.Available)
 					{
 						// location is not available or location could not be read
 						FalconApplication.Msg.Send(activity, activity.GetString(Resource.String.msg_gps), ToastLength.Long, logger);
@@ -98,7 +98,7 @@ namespace FalconAndroid
 					UpdateLatLong();
 				});
 
-				if (location.Status == GeolocationStatus.Available)
+				if (location?.Status == GeolocationStatus.Available)
 				{
 					return;
 				}
@@ -172,9 +172,9 @@ namespace FalconAndroid
 		public async Task<(string latitude, string longitude)> GetLocation()
 		{
 			var location = await Geolocator.GetLocation(TimeSpan.FromSeconds(30));
-			// When the new fix is unavailable, the last stored coordinates are still returned,
-			// unless a provider callback has cleared them.
-			if (location.Status == GeolocationStatus.Available)
+			// When no new fix arrives or it is unavailable, the last stored coordinates are still
+			// returned, unless a provider callback has cleared them.
+			if (location != null && location.Status == GeolocationStatus.Available)
 			{
 				_latitude = location.Coordinate.Latitude.ToString();
 				_longitude = location.Coordinate.Longitude.ToString();

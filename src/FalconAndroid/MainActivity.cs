@@ -100,17 +100,6 @@ namespace FalconAndroid
                 }
             };
 
-            if (!checkPermissions())
-            {
-                FalconFacade.Instance.CloudLogEvent("No Permissions", null);
-                return;
-            }
-
-            if (Model.MainDbModel.databaseManager.GetNotProcessedAttCount() > 0)
-            {
-                AndroidCommon.StartAttSyncService(this);
-            }
-
             if (!FalconFacade.Instance.isNotCheckFakeEnabled()) {
                 string reason = "";
                 Boolean rootedDevice = AndroidCommon.isDeviceRooted(out reason);
@@ -120,18 +109,29 @@ namespace FalconAndroid
                     FalconFacade.Instance.log("rootedDevice " + reason, logger);
                 }
 
-                Boolean mockLocation = AndroidCommon.AreThereMockPermissionApps(ApplicationContext, ContentResolver, out reason);
+                Boolean mockLocation = AndroidCommon.AreThereMockPermissionApps(ApplicationContext, ContentResolver, out string mockReason);
                 if (mockLocation)
                 {
-                    FalconFacade.Instance.CloudLogEvent("Mock Location", new Dictionary<string, string> { { "Reason", reason.ToString() } });
-                    FalconFacade.Instance.log("Mock Location " + reason, logger);
+                    FalconFacade.Instance.CloudLogEvent("Mock Location", new Dictionary<string, string> { { "Reason", mockReason.ToString() } });
+                    FalconFacade.Instance.log("Mock Location " + mockReason, logger);
                 }
 
                 if (mockLocation || rootedDevice)
                 {
                     btnVerify.Enabled = false;
-                    Msg.Send(this, GetString(Resource.String.DeviceNoValid) + " " + reason, ToastLength.Long, logger);
+                    Msg.Send(this, GetString(Resource.String.DeviceNoValid) + " " + (reason + " " + mockReason).Trim(), ToastLength.Long, logger);
                 }
+            }
+
+            if (!checkPermissions())
+            {
+                FalconFacade.Instance.CloudLogEvent("No Permissions", null);
+                return;
+            }
+
+            if (Model.MainDbModel.databaseManager.GetNotProcessedAttCount() > 0)
+            {
+                AndroidCommon.StartAttSyncService(this);
             }
 
             String error = await FalconFacade.Instance.ManageCrashAsync();
@@ -445,8 +445,8 @@ namespace FalconAndroid
             {
                 FalconFacade.Instance.log("Received response for Location permission request.", logger);
 
-                // Check if the only required permission has been granted
-                if (grantResults.Length == 1 && grantResults[0] == Permission.Granted)
+                // Check if every requested permission has been granted
+                if (grantResults.Length > 0 && grantResults.All(result => result == Permission.Granted))
                 {
                     FalconFacade.Instance.log("Location permission has now been granted.", logger);
                 }

@@ -96,9 +96,9 @@ namespace FalconAndroid
 				// 3 pages.
 				if (TOTAL_LIST_ITEMS == 0 || count != TOTAL_LIST_ITEMS)
 				{
-					// Only the local page is reset here; current_page keeps its old value, so the
-					// next swipe steps from that old value.
+					// current_page is reset too, so the next swipe steps from page 0.
 					page = 0;
+					current_page = page;
 					TOTAL_LIST_ITEMS = count;
 					int mod = (TOTAL_LIST_ITEMS % NUM_ITEMS_PAGE) == 0 ? 0 : 1;
 					pageCount = TOTAL_LIST_ITEMS / NUM_ITEMS_PAGE + mod;
@@ -115,11 +115,12 @@ namespace FalconAndroid
 		}
 
 		/// <summary>
-		/// Returning true on down is required, otherwise GestureDetector never delivers OnFling.
+		/// Returns false so the list itself still gets the down event and can scroll and take item
+		/// clicks; the detector sees the rest of the gesture and still delivers OnFling.
 		/// </summary>
 		public override bool OnDown(MotionEvent e)
 		{
-			return true;
+			return false;
 		}
 
 		private const int SWIPE_DISTANCE_THRESHOLD = 100;

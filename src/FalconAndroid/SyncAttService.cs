@@ -83,21 +83,30 @@ namespace FalconAndroid
 			FalconFacade.Instance.log("getAttAndSend=" + listAtt.Count, logger);
 			System.Threading.Tasks.Task.Run(async () =>
 			{
-				var device = Model.MainDbModel.databaseManager.GetFirstDevice();
-				foreach (var att in listAtt)
+				try
 				{
-					var employ = Model.MainDbModel.databaseManager.GetEmploy(att.person_id);
-					var res = await FalconFacade.Instance.attRecordAsync(employ, att, device, 0);
-					// A null result stops the batch; the remaining records stay unprocessed and
-					// are retried on a later tick.
-					if (res == null)
+					var device = Model.MainDbModel.databaseManager.GetFirstDevice();
+					foreach (var att in listAtt)
 					{
-						isRunning = false;
-						return;
+						var employ = Model.MainDbModel.databaseManager.GetEmploy(att.person_id);
+						var res = await FalconFacade.Instance.attRecordAsync(employ, att, device, 0);
+						// A null result stops the batch; the remaining records stay unprocessed and
+						// are retried on a later tick.
+						if (res == null)
+						{
+							isRunning = false;
+							return;
+						}
+						att.processed = "T";
+						Model.MainDbModel.databaseManager.UpdateAttendance(att);
 					}
-					att.processed = "T";
-					Model.MainDbModel.databaseManager.UpdateAttendance(att);
 				}
+				catch (Exception ex)
+				{
+					FalconFacade.Instance.CloudLogError(ex, null);
+					FalconFacade.Instance.logError(ex.Message, logger);
+				}
+				// Also reached after an error, so a later tick sends the remaining records.
 				isRunning = false;
 			});
 			return listAtt.Count;

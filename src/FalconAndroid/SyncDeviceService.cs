@@ -53,11 +53,10 @@ namespace FalconAndroid
 			{
 				startTime = DateTime.UtcNow;
 				FalconFacade.Instance.log(string.Format("Starting the service, at {0}.", startTime), logger);
-				timer = new System.Threading.Timer(HandleTimerCallback, startTime, 0, TimerWait);
-				// The device object is created after the timer is scheduled with due time 0, so
-				// the first tick can find mDevice still null; that NullReferenceException is
-				// caught in HandleTimerCallback.
+				// The device object is created before the timer is scheduled with due time 0, so
+				// the first tick finds it.
 				getDeviceSync();
+				timer = new System.Threading.Timer(HandleTimerCallback, startTime, 0, TimerWait);
 				isStarted = true;
 			}
 			return StartCommandResult.Sticky;
@@ -258,7 +257,15 @@ namespace FalconAndroid
 				isRunning = true;
 				System.Threading.Tasks.Task.Run(() =>
 				{
-					mDevice.Run();
+					try
+					{
+						mDevice.Run();
+					}
+					catch (Exception ex)
+					{
+						FalconFacade.Instance.CloudLogError(ex, null);
+						FalconFacade.Instance.logError(ex.Message, logger);
+					}
 					isRunning = false;
 				});
 			}

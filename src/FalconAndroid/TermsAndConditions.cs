@@ -33,12 +33,19 @@ namespace FalconAndroid
 
 
 		/// <summary>
-		/// The fragment keeps the device passed to this constructor; DialogFragment restores
-		/// fragments through a parameterless constructor, which this class lacks.
+		/// The fragment keeps the device passed to this constructor.
 		/// </summary>
 		public TermsAndConditions(Device device)
 		{
 			this.device = device;
+		}
+
+		/// <summary>
+		/// Used when Android restores the fragment, for example after a rotation; the device is
+		/// read again from the database once it is open.
+		/// </summary>
+		public TermsAndConditions() : this(MainDbModel.databaseManager?.GetFirstDevice())
+		{
 		}
 		
 		public override void OnCreate(Bundle savedInstanceState)

@@ -690,7 +690,11 @@ namespace Model
         {
 
             DateTime start = DateTime.Now;
-            int result = database.ExecuteScalar<int>(query);
+            int result;
+            lock (locker)
+            {
+                result = database.ExecuteScalar<int>(query);
+            }
             if (logger.IsEnabled(LogLevel.Debug))
             {
                 double elapsed = (DateTime.Now - start).TotalMilliseconds;
@@ -703,22 +707,25 @@ namespace Model
         {
             int result = 0;
             DateTime start = DateTime.Now;
-            if (query != null)
+            lock (locker)
             {
-                if (where != null)
+                if (query != null)
                 {
-                    query += where;
-                }
-                result = database.ExecuteScalar<int>(query, args);
-            } else
-            {
-                var tableName = typeof(T).Name;
-                query = "SELECT COUNT(*) FROM " + tableName;
-                if (where != null)
+                    if (where != null)
+                    {
+                        query += where;
+                    }
+                    result = database.ExecuteScalar<int>(query, args);
+                } else
                 {
-                    query = query + " WHERE " + where;
+                    var tableName = typeof(T).Name;
+                    query = "SELECT COUNT(*) FROM " + tableName;
+                    if (where != null)
+                    {
+                        query = query + " WHERE " + where;
+                    }
+                    result = database.ExecuteScalar<int>(query, args);
                 }
-                result = database.ExecuteScalar<int>(query, args);
             }
             if (logger.IsEnabled(LogLevel.Debug))
             {

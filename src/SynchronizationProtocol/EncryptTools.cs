@@ -51,7 +51,7 @@ namespace SynchronizationProtocol
         public static string decrypt3DES(string neqs, string token2)
         {
             byte[] key = System.Text.Encoding.UTF8.GetBytes(token2);
-            TripleDES tDESalg = TripleDES.Create();
+            using TripleDES tDESalg = TripleDES.Create();
             byte[] Iv = null;
             string neqsText = string.Empty;
             if (!string.IsNullOrEmpty(neqs))
@@ -59,9 +59,9 @@ namespace SynchronizationProtocol
                 Iv = System.Text.Encoding.UTF8.GetBytes(System.Text.Encoding.ASCII.GetString(tDESalg.IV));
                 tDESalg.Mode = System.Security.Cryptography.CipherMode.ECB;
                 tDESalg.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
-                MemoryStream ms = new MemoryStream(Convert.FromBase64String(neqs));
-                CryptoStream cs = new CryptoStream(ms, tDESalg.CreateDecryptor(key, Iv), CryptoStreamMode.Read);
-                StreamReader reader = new StreamReader(cs);
+                using MemoryStream ms = new MemoryStream(Convert.FromBase64String(neqs));
+                using CryptoStream cs = new CryptoStream(ms, tDESalg.CreateDecryptor(key, Iv), CryptoStreamMode.Read);
+                using StreamReader reader = new StreamReader(cs);
                 neqsText = reader.ReadToEnd();
             }
             return neqsText;
@@ -74,7 +74,7 @@ namespace SynchronizationProtocol
         public static string encrypt3DES(string neqs, string token)
         {
             byte[] key = Encoding.UTF8.GetBytes(token);
-            TripleDES tDESalg = TripleDES.Create();
+            using TripleDES tDESalg = TripleDES.Create();
             tDESalg.Mode = System.Security.Cryptography.CipherMode.ECB;
             tDESalg.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
             byte[] Iv = null;
@@ -83,8 +83,8 @@ namespace SynchronizationProtocol
             if (!string.IsNullOrEmpty(neqs))
             {
                 byte[] chavedata = Encoding.UTF8.GetBytes(neqs);
-                MemoryStream ms = new MemoryStream();
-                CryptoStream cs = new CryptoStream(ms, tDESalg.CreateEncryptor(key, Iv), CryptoStreamMode.Write);
+                using MemoryStream ms = new MemoryStream();
+                using CryptoStream cs = new CryptoStream(ms, tDESalg.CreateEncryptor(key, Iv), CryptoStreamMode.Write);
                 cs.Write(chavedata, 0, chavedata.Length);
                 cs.FlushFinalBlock();
                 neqsEncrypted = Convert.ToBase64String(ms.ToArray());
@@ -139,9 +139,9 @@ namespace SynchronizationProtocol
 
                 return Convert.ToBase64String(encryptedText);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                return (e.Message);
+                return null;
             }
         }
 
@@ -187,9 +187,9 @@ namespace SynchronizationProtocol
 
                 return Encoding.UTF8.GetString(decryptedBytes);
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                return (e.Message);
+                return null;
             }
         }
 

@@ -33,6 +33,10 @@ namespace Android.Media
         public static MediaPlayer Create(Context context, int resid) => new MediaPlayer(Host.ResName("Raw", resid));
 
         public void Start() => Phone.Show("[sound] " + Name);
+
+        public void Release()
+        {
+        }
     }
 }
 

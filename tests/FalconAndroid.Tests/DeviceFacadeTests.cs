@@ -37,6 +37,10 @@ namespace FalconAndroid.Tests
             Assert.Equal(2, person.verify_permissions);
             Assert.Equal("T", person.processed);
             Assert.Equal("1", Run("DATA UPDATE user Name=Nadie"));
+
+            // The prefix in another case, and a value that holds '='.
+            Assert.Equal("0", Run("data update user PIN=22\tName=Eva\tprofile_picture=AQIDBA=="));
+            Assert.Equal("AQIDBA==", db.GetEmployByDeviceUserId("22").profile_picture);
         }
 
         [Fact]

@@ -95,6 +95,10 @@ namespace FalconAndroid.Tests
             Assert.Contains("employeeListView: 11 rows", list);
             Assert.Contains("Pag 1/2 Empl 13/13", list);
             Assert.Contains("employeeListView: 4 rows", Run("swipe employeeListView left"));
+            // A search that changes the count starts again from the first page.
+            Assert.Contains("0: Pag 1/2", Run("type etSearchEmployee em"));
+            Assert.Contains("0: Pag 2/2", Run("swipe employeeListView left"));
+            Run("back", "tap btnVerify");
             string found = Run("type etSearchEmployee zo");
             Assert.Contains("employeeListView: 2 rows", found);
             Assert.Contains("Zoe", found);
@@ -106,6 +110,13 @@ namespace FalconAndroid.Tests
             Assert.Equal("AQID", zoe.profile_picture);
             Assert.Equal("F", zoe.processed);
             Assert.Contains("employName: Zoe", Run("row employeeListView 1 tap imgLVOk"));
+
+            // The server removes Zoe while her row is still listed: her screen opens empty.
+            Run("back");
+            Assert.Equal("0", ComunicationProtocol.SyncDeviceThread.executeCommand(Db.GetFirstDevice(), "DATA DELETE USERINFO PIN=777"));
+            string gone = Run("row employeeListView 1 tap imgLVOk");
+            Assert.Contains("[activity] EmployActivity", gone);
+            Assert.DoesNotContain("[error]", gone);
         }
 
         [Fact]

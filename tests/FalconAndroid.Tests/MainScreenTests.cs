@@ -88,12 +88,20 @@ namespace FalconAndroid.Tests
         public void AttendanceListPagesTenMarksAtATimeAndWrapsToTheFirstPage()
         {
             SetUp();
+            var jpeg = new byte[90];
+            jpeg[0] = 0xFF;
+            jpeg[1] = 0xD8;
+            string photo = Convert.ToBase64String(jpeg);
             for (int i = 0; i < 25; i++)
             {
-                Db.SaveAttendance(new Attendance { time = "2026-12-01 08:" + i.ToString("00") + ":00", processed = i < 20 ? "T" : "F" });
+                // The first page (the latest ten marks) carries photos; the second has none.
+                Db.SaveAttendance(new Attendance { time = "2026-12-01 08:" + i.ToString("00") + ":00", processed = i < 20 ? "T" : "F", photo = i >= 15 ? photo : null });
             }
-            Assert.Contains("0: Pag 1/3 Marc 20/25", Run("refresh swipe2"));
-            Assert.Contains("0: Pag 2/3", Run("swipe lstAttendances left"));
+            Assert.Contains("<bitmap>", Run("refresh swipe2"));
+            Assert.Contains("0: Pag 1/3 Marc 20/25", phone.Screen());
+            string second = Run("swipe lstAttendances left");
+            Assert.Contains("0: Pag 2/3", second);
+            Assert.DoesNotContain("<bitmap>", second);
             string last = Run("swipe lstAttendances left");
             Assert.Contains("lstAttendances: 6 rows", last);
             Assert.Contains("0: Pag 1/3", Run("swipe lstAttendances left"));

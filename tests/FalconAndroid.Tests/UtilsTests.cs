@@ -31,6 +31,7 @@ namespace FalconAndroid.Tests
             string aes = EncryptTools.encryptAES128("2026-12-14 08:00:00", "test-secret", "test-vector");
             Assert.NotEqual("2026-12-14 08:00:00", aes);
             Assert.Equal("2026-12-14 08:00:00", EncryptTools.decryptAES128(aes, "test-secret", "test-vector"));
+            Assert.Null(EncryptTools.decryptAES128(aes, "other-secret", "test-vector"));
 
             string des = EncryptTools.encrypt3DES("marca", "0123456789abcdefghijklmn");
             Assert.Equal("marca", EncryptTools.decrypt3DES(des, "0123456789abcdefghijklmn"));
