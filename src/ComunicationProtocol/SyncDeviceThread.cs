@@ -55,7 +55,7 @@ namespace ComunicationProtocol {
                             // Login and info run only while infoSuccess is false. Any error in a
                             // pass resets it, so the next pass sends them again.
                             if (!infoSuccess) {
-                                if (processInfoFacade() != "0") {
+                                if (processInfoFacade() != Command.SUCCESS) {
                                     running = false;
                                     break;
                                 }
@@ -263,7 +263,7 @@ namespace ComunicationProtocol {
         public string processInfoFacade() {
             Device deviceObj = MainDbModel.databaseManager.GetFirstDevice();
             string ret = DeviceFacade.SendLogin(deviceObj);
-            if (ret == "0") {
+            if (ret == Command.SUCCESS) {
                 return DeviceFacade.processInfo(deviceObj);
             } else {
                 return ret;

@@ -143,11 +143,11 @@ namespace FalconAndroid
 
             // Bit 1 of verify_permissions asks for a text keyboard and bit 2 for a numeric one.
             // When both are set the numeric input wins, because it is applied second.
-            if ((employ.verify_permissions & 1) > 0)
+            if ((employ.verify_permissions & Person.ALPHANUMERIC) > 0)
             {
                 passwordTextView.SetRawInputType(InputTypes.ClassText);
             }
-            if ((employ.verify_permissions & 2) > 0)
+            if ((employ.verify_permissions & Person.NUMERIC) > 0)
             {
                 passwordTextView.SetRawInputType(InputTypes.ClassNumber);
             }
@@ -334,7 +334,7 @@ namespace FalconAndroid
                 layoutVoice.Visibility = ViewStates.Gone;
 
                 // 1 is the value passed for fingerprint marks. Voice marks pass 51.
-                await FalconFacade.Instance.SaveAndSendAtt(employ, 1, this,gpsCamera);
+                await FalconFacade.Instance.SaveAndSendAtt(employ, Attendance.FINGERPRINT, this,gpsCamera);
             }
             else
             {
@@ -404,7 +404,7 @@ namespace FalconAndroid
             }
 
             // The password layout is shown when either password bit (1 or 2) is set.
-            if ((employ.verify_permissions & 2) == 0 && (employ.verify_permissions & 1) == 0)
+            if ((employ.verify_permissions & Person.NUMERIC) == 0 && (employ.verify_permissions & Person.ALPHANUMERIC) == 0)
             {
                 FalconFacade.Instance.log("checkPrivilegdes No Password verify_permissions=" + employ.verify_permissions,logger);
                 layoutPassword.Visibility = ViewStates.Gone;
@@ -565,7 +565,7 @@ namespace FalconAndroid
                         fingerButton.Visibility = ViewStates.Gone;
                         layoutPassword.Visibility = ViewStates.Gone;
                         layoutVoice.Visibility = ViewStates.Gone;
-                        await FalconFacade.Instance.SaveAndSendAtt(employ, 51, this, gpsCamera);
+                        await FalconFacade.Instance.SaveAndSendAtt(employ, Attendance.VOICE, this, gpsCamera);
                         break;
                     case "NEW_ATTEMPT_REQUIRED":
                         responseTextView.Text = "Intente nuevamente";
@@ -604,38 +604,38 @@ namespace FalconAndroid
             {
                 switch (result)
                 {
-                    case 2:
+                    case IFFCallBack.SAVED_ATT:
                         ShowResult("Marcacion Guardada", Resource.Drawable.connection, GetString(Resource.String.att_saved));
                         AndroidCommon.StartAttSyncService(this);
                         isAttSuccess = true;
                         FalconFacade.Instance.log("SAVED_ATT", logger);
                         break;
-                    case 0:
+                    case IFFCallBack.SUCCESS_ATT:
                         ShowResult(GetString(Resource.String.send_att_ok), Resource.Drawable.connection, GetString(Resource.String.send_att_ok));
                         isAttSuccess = true;
                         FalconFacade.Instance.log("SUCCESS_ATT", logger);
                         break;
-                    case -1:
+                    case IFFCallBack.ATT_FAILED:
                         ShowResult(message, Resource.Drawable.red_dot, "Marcacion Fallida");
                         FalconFacade.Instance.log("ATT_FAILED", logger);
                         break;
-                    case 3:
+                    case IFFCallBack.ATT_PHOTO_REQUIRED:
                         ShowResult(GetString(Resource.String.attPhotoRequired), Resource.Drawable.red_dot, GetString(Resource.String.att_saved));
                         FalconFacade.Instance.log("ATT_PHOTO_REQUIRED", logger);
                         break;
-                    case 4:
+                    case IFFCallBack.ATT_FAKE_GPS:
                         fingerButton.Visibility = ViewStates.Gone;
                         layoutPassword.Visibility = ViewStates.Gone;
                         layoutVoice.Visibility = ViewStates.Gone;
                         FalconFacade.Instance.log("ATT_FAKE_GPS", logger);
                         break;
-                    case 5:
+                    case IFFCallBack.CANNOT_GET_LOCATION:
                         FalconApplication.Msg.Send(this, GetString(Resource.String.cannot_get_location), ToastLength.Long, logger);
                         locationImageView.SetImageResource(Resource.Drawable.red_dot);
                         FalconFacade.Instance.log("CANNOT_GET_LOCATION", logger);
                         break;
                     // Code 1 appends the message and plays the camera shutter sound.
-                    case 1:
+                    case IFFCallBack.CREATION_ATT:
                         responseTextView.Text = responseTextView.Text + "\n" + message;
                         _player?.Release();
                         _player = MediaPlayer.Create(this, Resource.Raw.camerashoot);
@@ -644,8 +644,8 @@ namespace FalconAndroid
                         break;
                     // Code 100 shows a message only when the code is 3, meaning a photo is
                     // required.
-                    case 100:
-                        if (code == 3)
+                    case IFFCallBack.SHOW_MESSAGE:
+                        if (code == IFFCallBack.ATT_PHOTO_REQUIRED)
                         {
                             FalconApplication.Msg.Send(this, GetString(Resource.String.attPhotoRequired), ToastLength.Long, logger);
                             FalconFacade.Instance.log("ATT_PHOTO_REQUIRED", logger);

@@ -145,7 +145,7 @@ namespace FalconAndroid
                         Bitmap bitmap = AndroidCommon.GetImageBitmapFromUrl(item.profile_picture);
                         imgBT.SetImageBitmap(bitmap);
                     }
-                    else if (item.profile_picture.Length > 200)
+                    else if (item.profile_picture.Length > Person.MIN_BASE64_PIC_LENGTH)
                     {
                         Bitmap bitmap = AndroidCommon.Base64ToBitmap(item.profile_picture);
                         imgBT.SetImageBitmap(bitmap);

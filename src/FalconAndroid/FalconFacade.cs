@@ -175,7 +175,7 @@ namespace FalconAndroid
                 String password1 = employ.password;
                 String tmpP1_Dep = EncryptTools.decryptAES128(password1, EncryptTools.deObfuscateStr(EncryptTools.KEY), EncryptTools.IV);
                 if (password2 == password1 || tmpP1_Dep == password2) {
-                    await SaveAndSendAtt(employ, 0, callback, gpsCameraDevice);
+                    await SaveAndSendAtt(employ, Attendance.PASSWORD, callback, gpsCameraDevice);
                     return true;
                 }
             }
@@ -201,13 +201,13 @@ namespace FalconAndroid
         {
             logDebug("SaveAndSendAtt", logger);
 
-            if (verifyMode == 1)
+            if (verifyMode == Attendance.FINGERPRINT)
                 CloudLogEvent("FingerPrint");
             
-            if (verifyMode == 51)
+            if (verifyMode == Attendance.VOICE)
                 CloudLogEvent("Voice");
 
-            if (verifyMode == 0)
+            if (verifyMode == Attendance.PASSWORD)
                 CloudLogEvent("Password");
 
             CloudLogEvent("Attendance");
@@ -233,7 +233,7 @@ namespace FalconAndroid
 
             if (jObjectRes == null)
             {
-                callback.ProcessResponse(2, null, 0);
+                callback.ProcessResponse(IFFCallBack.SAVED_ATT, null, 0);
                 return;
             }
             else
@@ -241,11 +241,11 @@ namespace FalconAndroid
                 //Marcacion exitosa
                 if (jObjectRes["result"].ToString() == "OK")
                 {
-                    callback.ProcessResponse(0, null, 0);
+                    callback.ProcessResponse(IFFCallBack.SUCCESS_ATT, null, 0);
                 }
                 else
                 {
-                    callback.ProcessResponse(-1, "Marcacion Fallida: " + jObjectRes["result"].ToString(), 0);
+                    callback.ProcessResponse(IFFCallBack.ATT_FAILED, "Marcacion Fallida: " + jObjectRes["result"].ToString(), 0);
                 }
             }
             //Sin importar que la marcacion no sea exitosa se marca como procesada 
@@ -261,19 +261,19 @@ namespace FalconAndroid
             string base64Pic = null;
             if (isPhotoAttEnabled())
             {
-                callback.ProcessResponse(100, null, 3);
+                callback.ProcessResponse(IFFCallBack.SHOW_MESSAGE, null, IFFCallBack.ATT_PHOTO_REQUIRED);
 
                 base64Pic = await gpsCameraDevice.TakePicture();               
                 if (base64Pic == null)
                 {
                     logDebug("TakePicture Second Option", logger);
-                    callback.ProcessResponse(100, null, 3);
+                    callback.ProcessResponse(IFFCallBack.SHOW_MESSAGE, null, IFFCallBack.ATT_PHOTO_REQUIRED);
                     base64Pic = await gpsCameraDevice.TakePicture();
                 };
 
                 if (base64Pic == null)
                 {
-                    callback.ProcessResponse(100, null, 3);
+                    callback.ProcessResponse(IFFCallBack.SHOW_MESSAGE, null, IFFCallBack.ATT_PHOTO_REQUIRED);
                     return null;
                 }
             }
@@ -286,13 +286,13 @@ namespace FalconAndroid
                 evp.Add("Reason", text);
                 CloudLogEvent(ev, evp);
 
-                callback.ProcessResponse(4, null, 0);
+                callback.ProcessResponse(IFFCallBack.ATT_FAKE_GPS, null, 0);
                 return null;
             }
             var (latitude, longitude) = await gpsCameraDevice.GetLocation();
             if (latitude == "" || longitude == "")
             {
-                callback.ProcessResponse(5, null, 0);
+                callback.ProcessResponse(IFFCallBack.CANNOT_GET_LOCATION, null, 0);
                 return null;
             }
 
@@ -320,7 +320,7 @@ namespace FalconAndroid
             string laHora = System.DateTime.Now.ToString("hh:mm:ss tt", new CultureInfo(txtCulture));
             string msg = laFecha + "\n" + laHora + "\nCon Identificación " + tmpP1.identification + "\n" + tmpP1.name + " " + tmpP1.last_name;
 
-            callback.ProcessResponse(1, msg, 0);
+            callback.ProcessResponse(IFFCallBack.CREATION_ATT, msg, 0);
             return at;
         }
 
@@ -511,7 +511,7 @@ namespace FalconAndroid
         public bool isVoiceEnabled(Person person)
         {
             var serverConf = isServerConfigured();
-            return serverConf != null && ((person.verify_permissions & 4) > 0) 
+            return serverConf != null && ((person.verify_permissions & Person.VOICE) > 0) 
                 && serverConf.koalaConfiguration != null && serverConf.koalaEnterpriseId != null;
         }
 

@@ -286,11 +286,11 @@ namespace FalconAndroid
                 deviceObj = Model.MainDbModel.databaseManager.GetFirstDevice();
             }
 
-            if (e.SendLogin && deviceObj.device_model == 6)
+            if (e.SendLogin && deviceObj.device_model == Model.Device.PUSH_DEFY)
             {
                 Msg.Send(this, GetString(Resource.String.SendingRequest), ToastLength.Long, logger);
                 String ret = DeviceFacade.SendLogin(deviceObj);
-                if (ret != "0")
+                if (ret != Command.SUCCESS)
                 {
                     Msg.Send(this, ret, ToastLength.Long, logger);
                     return;
@@ -359,7 +359,7 @@ namespace FalconAndroid
 
         private void StartDevSyncService()
         {
-            if (deviceObj.device_model == 6)
+            if (deviceObj.device_model == Model.Device.PUSH_DEFY)
             {
                 Android.Content.Intent intent = new Android.Content.Intent(this, typeof(SyncDeviceService));
                 StartService(intent);

@@ -218,23 +218,23 @@ namespace FalconAndroid
 				switch (ret)
 				{
 					// Reply "16" changes nothing, so the current notification stays as it is.
-					case "16":
+					case ComunicationProtocol.Command.TASK_ERROR:
 						break;
-					case "15":
+					case ComunicationProtocol.Command.CONFIGURATION_ERROR:
 						mBackColor = Color.Red;
 						mText = Resource.String.not_connected;
 						mDescText = Resource.String.msg_eth_error;
 						mNotificationIcon = Resource.Drawable.ic_fonts;
 						SendNotification();
 						break;
-					case "3":
+					case ComunicationProtocol.Command.ACCESS_ERROR:
 						mBackColor = Color.Red;
 						mText = Resource.String.not_connected;
 						mDescText = Resource.String.not_connected_described;
 						mNotificationIcon = Resource.Drawable.ic_fonts;
 						SendNotification();
 						break;
-					case "0":
+					case ComunicationProtocol.Command.SUCCESS:
 						mBackColor = Color.Blue;
 						mText = Resource.String.app_name;
 						mNotificationIcon = Resource.Drawable.fclouddev25;

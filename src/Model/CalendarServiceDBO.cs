@@ -48,7 +48,7 @@ namespace Model
         public static List<CalendarService> getEnterpriseCalendarServices(string attTime, bool getall = false)
         {
             string extraCondition = " ";
-            if (!getall) extraCondition = " AND  cs.date_type_id != " + ((int) CalendarService.DEFAULT_TYPE).ToString() ;
+            if (!getall) extraCondition = " AND  cs.date_type_id != " + CalendarService.DEFAULT_TYPE.ToString() ;
 
             if (attTime != null)
                 extraCondition += @"
@@ -76,7 +76,7 @@ namespace Model
             }
 
             string extraCondition = " ";
-            if (!getall) extraCondition = " AND  cs.date_type_id != " + ((int) CalendarService.DEFAULT_TYPE).ToString() ;
+            if (!getall) extraCondition = " AND  cs.date_type_id != " + CalendarService.DEFAULT_TYPE.ToString() ;
 
             if (attTime != null)
                 extraCondition += @"

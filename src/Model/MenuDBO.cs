@@ -6,7 +6,7 @@ namespace Model
     public class MenuDBO
     {
         public static bool isDefaultMenu(Menu schedule){
-            if (schedule == null || schedule.pto_id != 1)
+            if (schedule == null || schedule.pto_id != Menu.DEFAULT_PTOID)
                 return false;
             return true;
         }
@@ -46,7 +46,7 @@ namespace Model
 					LIMIT 1 OFFSET 0
 			";
             
-            foreach (Menu result in MainDbModel.databaseManager.GetResult<Menu>(query, 1))
+            foreach (Menu result in MainDbModel.databaseManager.GetResult<Menu>(query, Menu.DEFAULT_PTOID))
             {
                 return result;
             }

@@ -27,10 +27,10 @@ namespace Model
 
         static PersonDBO(){
             userPrivilege = new Dictionary<int, string>();
-            userPrivilege.Add(0, "Normal");
-            userPrivilege.Add(2, "Registrar");
-            userPrivilege.Add(6, "Administrador");
-            userPrivilege.Add(14, "SuperAdmin");
+            userPrivilege.Add(Person.PRI_NORMAL, "Normal");
+            userPrivilege.Add(Person.PRI_REGISTRAR, "Registrar");
+            userPrivilege.Add(Person.PRI_ADMIN, "Administrador");
+            userPrivilege.Add(Person.PRI_SUPER_ADMIN, "SuperAdmin");
 
             YesNo = new Dictionary<string, String>();
             YesNo.Add("T", "Si");
