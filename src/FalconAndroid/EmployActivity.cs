@@ -139,7 +139,7 @@ namespace FalconAndroid
             {
                 checkEnroll(employ);
             }
-            checkPrivilegdes();
+            checkPrivileges();
 
             // Bit 1 of verify_permissions asks for a text keyboard and bit 2 for a numeric one.
             // When both are set the numeric input wins, because it is applied second.
@@ -218,9 +218,9 @@ namespace FalconAndroid
                 {
                     layoutPassword.Visibility = ViewStates.Gone;
                 }
-                // checkPrivilegdes runs synchronously up to its first await and sets both layouts
+                // checkPrivileges runs synchronously up to its first await and sets both layouts
                 // from the GPS and permission rules, which replaces the toggle made just above.
-                checkPrivilegdes();
+                checkPrivileges();
             };
 
             passwordButton.Click += delegate
@@ -234,7 +234,7 @@ namespace FalconAndroid
                 {
                     layoutVoice.Visibility = ViewStates.Gone;
                 }
-                checkPrivilegdes();
+                checkPrivileges();
             };
 
             fingerButton.Click += async delegate
@@ -360,12 +360,12 @@ namespace FalconAndroid
 
                 
                 // The fingerprint button is hidden after a failure too, so it comes back only when
-                // checkPrivilegdes shows it again.
+                // checkPrivileges shows it again.
                 fingerButton.Visibility = ViewStates.Gone;
             }
         }
 
-        private async void checkPrivilegdes()
+        private async void checkPrivileges()
         {
             // Once a mark has succeeded, every method stays hidden. This check comes first so that
             // nothing below can show a method again.
@@ -382,7 +382,7 @@ namespace FalconAndroid
             // can be used while the location is rejected.
             if (gpsCamera.IsFakeGPS(out msg))
             {
-                FalconFacade.Instance.CloudLogEvent("FAKE_GPS", new Dictionary<string, string> { { "Reason", msg.ToString() } });
+                FalconFacade.Instance.CloudLogEvent("FAKE_GPS", new Dictionary<string, string> { { "Reason", msg } });
                 FalconFacade.Instance.log("FAKE_GPS:" + msg, logger);
 
                 fingerButton.Visibility = ViewStates.Gone;
@@ -395,7 +395,7 @@ namespace FalconAndroid
 
             if (!FalconFacade.Instance.isVoiceEnabled(employ))
             {
-                FalconFacade.Instance.log("checkPrivilegdes No VOICE verify_permissions=" + employ.verify_permissions, logger);
+                FalconFacade.Instance.log("checkPrivileges No VOICE verify_permissions=" + employ.verify_permissions, logger);
                 layoutVoice.Visibility = ViewStates.Gone;
             }
             else
@@ -406,7 +406,7 @@ namespace FalconAndroid
             // The password layout is shown when either password bit (1 or 2) is set.
             if ((employ.verify_permissions & Person.NUMERIC) == 0 && (employ.verify_permissions & Person.ALPHANUMERIC) == 0)
             {
-                FalconFacade.Instance.log("checkPrivilegdes No Password verify_permissions=" + employ.verify_permissions,logger);
+                FalconFacade.Instance.log("checkPrivileges No Password verify_permissions=" + employ.verify_permissions,logger);
                 layoutPassword.Visibility = ViewStates.Gone;
             }
             else
@@ -436,7 +436,7 @@ namespace FalconAndroid
                         }
                         FalconFacade.Instance.CloudLogEvent("FingerEnabled", null);
                         fingerButton.Visibility = ViewStates.Visible;
-                        FalconFacade.Instance.log("checkPrivilegdes Finger Button Shown verify_permissions=" + employ.verify_permissions, logger);
+                        FalconFacade.Instance.log("checkPrivileges Finger Button Shown verify_permissions=" + employ.verify_permissions, logger);
                     }
                     else
                     {
@@ -482,15 +482,15 @@ namespace FalconAndroid
             {
                 FalconFacade.Instance.log("Enroll Identificacion  = " + employ.identification + " wavPath=" + wavPath, logger);
 
-                JObject response1 = await FalconFacade.Instance.enrollAsync(wavPath, employ.identification);
+                JObject enrollResponse = await FalconFacade.Instance.enrollAsync(wavPath, employ.identification);
 
-                FalconFacade.Instance.log("Respuesta enroll" + response1.ToString(), logger);
+                FalconFacade.Instance.log("Respuesta enroll" + enrollResponse.ToString(), logger);
 
                 // When status is SUCCESS, the outcome NOT_READY means more recordings are needed.
                 // Any other outcome is confirmed by asking whether the voice is now trained.
-                if (response1["status"].ToString() == "SUCCESS")
+                if (enrollResponse["status"].ToString() == "SUCCESS")
                 {
-                    switch (response1["outcome"].ToString())
+                    switch (enrollResponse["outcome"].ToString())
                     {
                         case "NOT_READY":
                             FalconApplication.Msg.Send(this, "Vuelva a grabar por favor", ToastLength.Long, logger);
@@ -521,9 +521,9 @@ namespace FalconAndroid
                             break;
                     }                        
                 }
-                else if (response1["status"].ToString() == Command.FAIL)
+                else if (enrollResponse["status"].ToString() == Command.FAIL)
                 {
-                    switch (response1["outcome"].ToString())
+                    switch (enrollResponse["outcome"].ToString())
                     {
                         case "NO_VOICE_DATA":
                             FalconApplication.Msg.Send(this, "No hay audio, vuelva a grabar por favor", ToastLength.Long, logger);
@@ -531,7 +531,7 @@ namespace FalconAndroid
                         default:
                             // For other FAIL outcomes, bvpValidationOutcome ERROR is reported as
                             // low audio quality.
-                            if (response1["bvpValidationOutcome"].ToString().Equals("ERROR"))
+                            if (enrollResponse["bvpValidationOutcome"].ToString().Equals("ERROR"))
                             {
                                 FalconApplication.Msg.Send(this, "La calidad del audio es muy bajo, intenta nuevamente por favor", ToastLength.Long, logger);
                             }
@@ -548,17 +548,17 @@ namespace FalconAndroid
 
             if (operation == EConstants.OP_VERIFY)
             {
-                JObject response2 = await FalconFacade.Instance.verifyAsync(wavPath, employ.identification);
+                JObject verifyResponse = await FalconFacade.Instance.verifyAsync(wavPath, employ.identification);
 
-                if (response2 == null)
+                if (verifyResponse == null)
                 {
                     FalconApplication.Msg.Send(this, GetString(Resource.String.verify_not_working), ToastLength.Long, logger);
                     return;
                 }
 
-                FalconFacade.Instance.log("Respuesta verify" + response2.ToString() + " wavPath=" + wavPath ,logger);
+                FalconFacade.Instance.log("Respuesta verify" + verifyResponse.ToString() + " wavPath=" + wavPath ,logger);
 
-                switch (response2["outcome"].ToString())
+                switch (verifyResponse["outcome"].ToString())
                 {
                     // An accepted voice hides all methods and then records the mark with value 51.
                     case "ACCEPTED":                                               
@@ -573,7 +573,7 @@ namespace FalconAndroid
                         FalconApplication.Msg.Send(this, "Intente nuevamente por favor en un lugar con menos ruido", ToastLength.Long, logger);
                         break;
                     default:
-                        if(response2["errorMsg"].ToString() == "BVP Not found")
+                        if(verifyResponse["errorMsg"].ToString() == "BVP Not found")
                         {
                             // When the server has no voice print, the operation switches to
                             // enrolment, so the next recording on this screen enrols instead of
@@ -653,9 +653,9 @@ namespace FalconAndroid
                         break;
                 }
 
-                // checkPrivilegdes runs after every result, so method visibility follows the new
+                // checkPrivileges runs after every result, so method visibility follows the new
                 // isAttSuccess and GPS state.
-                checkPrivilegdes();
+                checkPrivileges();
             }catch(Exception e)
             {
                 FalconFacade.Instance.CloudLogError(e);
@@ -685,25 +685,25 @@ namespace FalconAndroid
 
         /// <summary>
         /// This runs without being awaited. The operation may switch to enrolment after
-        /// checkPrivilegdes has already run.
+        /// checkPrivileges has already run.
         /// </summary>
         private async void checkEnroll(Person employ)
         {
             if (FalconFacade.Instance.isVoiceEnabled(employ))
             {
-                JObject jobj2 = await FalconFacade.Instance.isTrainedAsync(employ);
+                JObject jobjTrained = await FalconFacade.Instance.isTrainedAsync(employ);
 
-                if (jobj2 == null)
+                if (jobjTrained == null)
                 {
                     FalconApplication.Msg.Send(this, GetString(Resource.String.check_enroll_fail), ToastLength.Long, logger);
                     return;
                 }
 
-                if (jobj2["status"].ToString() == "SUCCESS")
+                if (jobjTrained["status"].ToString() == "SUCCESS")
                 {
                     // An untrained employee is moved to enrolment, so the first recording enrols
                     // the voice.
-                    if (!jobj2.Value<bool>("trained"))
+                    if (!jobjTrained.Value<bool>("trained"))
                     {
                         FalconApplication.Msg.Send(this, "No te encuentras enrolado. Para enrolarte graba el mensaje y sigue las instrucciones", ToastLength.Long, logger);
                         operation = EConstants.OP_ENROLL;
@@ -736,7 +736,7 @@ namespace FalconAndroid
             {
                 return;
             }
-            checkPrivilegdes();
+            checkPrivileges();
 
             responseTextView.Text = "";
             responseImageView.SetImageResource(Resource.Drawable.icsdlogo);
@@ -817,7 +817,7 @@ namespace FalconAndroid
                 return;
             }
 
-            checkPrivilegdes();
+            checkPrivileges();
             locationImageView.SetImageResource(Resource.Drawable.connection);
         }
 

@@ -86,12 +86,12 @@ namespace FalconAndroid
                 processedPeople = 0;
             // Example: 10 people with 3 unsent gives "Empl 7/10". Each value is clamped at zero so
             // the label is never negative.
-            int peopelLabor = peopleCount - processedPeople;
-            if (peopelLabor < 0)
-                peopelLabor= 0;
+            int peopleLabor = peopleCount - processedPeople;
+            if (peopleLabor < 0)
+                peopleLabor= 0;
             string txt = "";
             txt = txt + "Pag " + (page + 1) + "/" + pageCount;
-            txt = txt + " Empl " + peopelLabor + "/" + peopleCount;
+            txt = txt + " Empl " + peopleLabor + "/" + peopleCount;
             view.FindViewById<TextView>(Resource.Id.txtLVName).Text = txt;
             view.FindViewById<TextView>(Resource.Id.txtLVName).SetTextColor(Color.Rgb(38, 68, 201));
             // Invisible rather than Gone keeps the summary row the same layout size as employee

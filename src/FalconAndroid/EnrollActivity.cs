@@ -81,11 +81,11 @@ namespace FalconAndroid
                 {
                     if (o["result"].ToString() == "OK")
                     {
-                        Model.Person employ2 = Model.MainDbModel.databaseManager.GetEmployByDeviceUserId(o["deviceUserId"].ToString());
-                        if (employ2 != null)
+                        Model.Person existingEmploy = Model.MainDbModel.databaseManager.GetEmployByDeviceUserId(o["deviceUserId"].ToString());
+                        if (existingEmploy != null)
                         {
-                            employ2.CellPhone = employ.CellPhone;
-                            employ = employ2;
+                            existingEmploy.CellPhone = employ.CellPhone;
+                            employ = existingEmploy;
                         }
                         employ.code = etCode.Text;
                         employ.name = o["name"].ToString();

@@ -173,8 +173,8 @@ namespace FalconAndroid
                 logDebug("VerifySaveAndSendAsync", logger);
 
                 String password1 = employ.password;
-                String tmpP1_Dep = EncryptTools.decryptAES128(password1, EncryptTools.deObfuscateStr(EncryptTools.KEY), EncryptTools.IV);
-                if (password2 == password1 || tmpP1_Dep == password2) {
+                String password1Decrypted = EncryptTools.decryptAES128(password1, EncryptTools.deObfuscateStr(EncryptTools.KEY), EncryptTools.IV);
+                if (password2 == password1 || password1Decrypted == password2) {
                     await SaveAndSendAtt(employ, Attendance.PASSWORD, callback, gpsCameraDevice);
                     return true;
                 }
@@ -255,7 +255,7 @@ namespace FalconAndroid
             DeviceFacade.sendAttendanceNotProcessed(device);
         }
 
-        private async Task<Attendance> AttendanceOkAsync(Person tmpP1, int verify, Device device, IFFCallBack callback, IGPSCameraDevice gpsCameraDevice)
+        private async Task<Attendance> AttendanceOkAsync(Person person, int verify, Device device, IFFCallBack callback, IGPSCameraDevice gpsCameraDevice)
         {
             logDebug("AttendanceOkAsync", logger);
             string base64Pic = null;
@@ -298,7 +298,7 @@ namespace FalconAndroid
 
             //registrar asistencia      
             Attendance at = new Attendance();
-            at.person_id = tmpP1.ID;
+            at.person_id = person.ID;
             at.creation_date = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             at.time = at.creation_date;
             at.processed = "F";
@@ -309,8 +309,8 @@ namespace FalconAndroid
             at.branch_office_id = device.branch_office_id;
             at.photo = base64Pic;
 
-            tmpP1.update_date = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-            MainDbModel.databaseManager.UpdatePerson(tmpP1);
+            person.update_date = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+            MainDbModel.databaseManager.UpdatePerson(person);
 
             MainDbModel.databaseManager.SaveAttendance(at);
 
@@ -318,7 +318,7 @@ namespace FalconAndroid
             DateTimeFormatInfo ci = DateTimeFormatInfo.GetInstance(CultureInfo.GetCultureInfo(txtCulture));
             string laFecha = System.DateTime.Now.ToString(ci.LongDatePattern, new CultureInfo(txtCulture));
             string laHora = System.DateTime.Now.ToString("hh:mm:ss tt", new CultureInfo(txtCulture));
-            string msg = laFecha + "\n" + laHora + "\nCon Identificación " + tmpP1.identification + "\n" + tmpP1.name + " " + tmpP1.last_name;
+            string msg = laFecha + "\n" + laHora + "\nCon Identificación " + person.identification + "\n" + person.name + " " + person.last_name;
 
             callback.ProcessResponse(IFFCallBack.CREATION_ATT, msg, 0);
             return at;

@@ -84,11 +84,11 @@ namespace FalconAndroid
                 FalconFacade.Instance.log("Verify Click employsCount" + employsCount.ToString() , logger);
                 if (employsCount == 1)
                 {
-                    List<Model.Person> listCustomers = Model.MainDbModel.databaseManager.GetPerson();
-                    if (listCustomers.Count > 0)
+                    List<Model.Person> employs = Model.MainDbModel.databaseManager.GetPerson();
+                    if (employs.Count > 0)
                     {
                         Android.Content.Intent intentE = new Android.Content.Intent(this, typeof(EmployActivity));
-                        intentE.PutExtra("EmployID", listCustomers[0].ID);
+                        intentE.PutExtra("EmployID", employs[0].ID);
                         intentE.PutExtra("Operation", Model.EConstants.OP_VERIFY);
                         intentE.PutExtra("PersonalCellPhone", 1);
                         StartActivity(intentE);
@@ -105,14 +105,14 @@ namespace FalconAndroid
                 Boolean rootedDevice = AndroidCommon.isDeviceRooted(out reason);
                 if (rootedDevice)
                 {
-                    FalconFacade.Instance.CloudLogEvent("Rooted Device", new Dictionary<string, string> { { "Reason", reason.ToString() } });
+                    FalconFacade.Instance.CloudLogEvent("Rooted Device", new Dictionary<string, string> { { "Reason", reason } });
                     FalconFacade.Instance.log("rootedDevice " + reason, logger);
                 }
 
                 Boolean mockLocation = AndroidCommon.AreThereMockPermissionApps(ApplicationContext, ContentResolver, out string mockReason);
                 if (mockLocation)
                 {
-                    FalconFacade.Instance.CloudLogEvent("Mock Location", new Dictionary<string, string> { { "Reason", mockReason.ToString() } });
+                    FalconFacade.Instance.CloudLogEvent("Mock Location", new Dictionary<string, string> { { "Reason", mockReason } });
                     FalconFacade.Instance.log("Mock Location " + mockReason, logger);
                 }
 
@@ -215,13 +215,13 @@ namespace FalconAndroid
         }
         Model.Device getDevice() 
         {
-            List<Model.Device> _Devices = Model.MainDbModel.databaseManager.GetDevices().ToList<Model.Device>();
-            if (_Devices.Count == 0)
+            List<Model.Device> devices = Model.MainDbModel.databaseManager.GetDevices().ToList();
+            if (devices.Count == 0)
                 showDeviceConfig(null);
             else {
-                foreach (Model.Device md in _Devices)
+                foreach (Model.Device device in devices)
                 {
-                    deviceObj = md;
+                    deviceObj = device;
                     break;
                 }
             }
@@ -401,7 +401,6 @@ namespace FalconAndroid
         protected override void OnResume()
         {
             base.OnResume();
-            FalconFacade Manager = FalconFacade.Instance;
             // Update employees count in case employees added
             employsCount = Model.MainDbModel.databaseManager.GetCount<Model.Person>();
 

@@ -53,10 +53,10 @@ namespace FalconAndroid
 
 			RefreshListAtt();
 			swipeRefreshLayout.SetProgressBackgroundColorSchemeResource(Android.Resource.Color.HoloBlueDark);
-			int[] s = {
+			int[] colors = {
 					Android.Resource.Color.HoloBlueBright, Android.Resource.Color.HoloBlueDark,
 					Android.Resource.Color.HoloGreenLight, Android.Resource.Color.HoloRedLight };
-			swipeRefreshLayout.SetColorSchemeResources(s);
+			swipeRefreshLayout.SetColorSchemeResources(colors);
 			swipeRefreshLayout.Refresh += (object sender, EventArgs e) =>
 			{
 				// Pull-to-refresh moves forward a page instead of reloading the current one; from

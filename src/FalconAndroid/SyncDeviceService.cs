@@ -23,7 +23,7 @@ namespace FalconAndroid
 		DateTime startTime;
 		System.Threading.Timer timer;
 		private static Logger logger = LogManager.GetCurrentClassLogger();
-		private ComunicationProtocol.SyncDeviceThread mDevice;
+		private ComunicationProtocol.SyncDeviceThread mDeviceSync;
 		private Color mBackColor;
 		private int mText;
 		private int mDescText;
@@ -66,7 +66,7 @@ namespace FalconAndroid
 		{
 			try
 			{
-				mDevice = new ComunicationProtocol.SyncDeviceThread();
+				mDeviceSync = new ComunicationProtocol.SyncDeviceThread();
 			}
 			catch (Exception ex)
 			{
@@ -213,7 +213,7 @@ namespace FalconAndroid
 			// straight to running a sync.
 			if (!isConnected)
 			{
-				var ret = mDevice.processInfoFacade();
+				var ret = mDeviceSync.processInfoFacade();
 				FalconFacade.Instance.log("processInfo : ret=" + ret, logger);
 				switch (ret)
 				{
@@ -259,7 +259,7 @@ namespace FalconAndroid
 				{
 					try
 					{
-						mDevice.Run();
+						mDeviceSync.Run();
 					}
 					catch (Exception ex)
 					{

@@ -1273,10 +1273,10 @@ namespace Model
         /// <summary>
         /// Load the last attendance of a person
         /// </summary>
-        /// <param name="tmpP1">Person Object</param>
+        /// <param name="person">Person Object</param>
         /// <param name="since"></param>
         /// <returns></returns>
-        public Attendance GetLastAtt(Person tmpP1, DateTime since)
+        public Attendance GetLastAtt(Person person, DateTime since)
         {
 
             lock (locker)
@@ -1292,7 +1292,7 @@ namespace Model
 					    LIMIT 1 OFFSET 0
 			        ";
 
-                var result = MainDbModel.databaseManager.GetResult<Attendance>(query, tmpP1.ID, since);
+                var result = MainDbModel.databaseManager.GetResult<Attendance>(query, person.ID, since);
 
                 foreach (var item in result)
                 {

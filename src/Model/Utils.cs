@@ -31,22 +31,22 @@ namespace Model
         /// </summary>
         public static string GetSha1(string text)
         {
-            using (HashAlgorithm md5Hash = SHA1.Create())
+            using (HashAlgorithm sha1Hash = SHA1.Create())
             {
-                return GetMd5Hash(md5Hash, text);
+                return GetMd5Hash(sha1Hash, text);
             }
         }
 
 
 
-        public static string GetMd5Hash(HashAlgorithm md5Hash, string input)
+        public static string GetMd5Hash(HashAlgorithm hashAlgorithm, string input)
         {
             if (input == null || input.Trim().Length == 0)
             {
                 return null;
             }
 
-            byte[] data = md5Hash.ComputeHash(Encoding.UTF8.GetBytes(input));
+            byte[] data = hashAlgorithm.ComputeHash(Encoding.UTF8.GetBytes(input));
             StringBuilder sBuilder = new StringBuilder();
 
             for (int i = 0; i < data.Length; i++)
@@ -135,7 +135,7 @@ namespace Model
             Random random = new Random();
 
             int fixedInt;
-            byte fixedShort;
+            byte fixedByte;
 
             // Primer Byte des MAC-Addresse 
             for (int i = 0; i < 6; i++)
@@ -143,11 +143,11 @@ namespace Model
                 {
                     // The upper bound is exclusive, so FF never appears in any byte.
                     fixedInt = (random.Next(0, 255));
-                    fixedShort = Convert.ToByte(fixedInt);
+                    fixedByte = Convert.ToByte(fixedInt);
                     // Bits 6 and 7 of the first byte are forced to 1 and 0.
-                    fixedShort = setBit(fixedShort, 6);
-                    fixedShort = unsetBit(fixedShort, 7);
-                    macAddress.Append(fixedShort.ToString("X2"));
+                    fixedByte = setBit(fixedByte, 6);
+                    fixedByte = unsetBit(fixedByte, 7);
+                    macAddress.Append(fixedByte.ToString("X2"));
                 }
 
                 else

@@ -18,27 +18,27 @@ namespace Model.DAO
         /// <summary>
         /// Measures against the current local time.
         /// </summary>
-        public static bool verifyLastPersonAtt(Person tmpP1, Device deviceObj, out float min_time_since_last_to_accept)
+        public static bool verifyLastPersonAtt(Person person, Device deviceObj, out float min_time_since_last_to_accept)
         {
-            return verifyLastPersonAtt(tmpP1, deviceObj, System.DateTime.Now, out min_time_since_last_to_accept);
+            return verifyLastPersonAtt(person, deviceObj, System.DateTime.Now, out min_time_since_last_to_accept);
         }
 
         /// <summary>
         /// True when the person's last attendance before since is more than the minimum minutes
         /// old, or when there is none.
         /// </summary>
-        public static bool verifyLastPersonAtt( Person tmpP1, Device deviceObj, System.DateTime since, out float min_time_since_last_to_accept)
+        public static bool verifyLastPersonAtt( Person person, Device deviceObj, System.DateTime since, out float min_time_since_last_to_accept)
         {
-            var LastAtt = MainDbModel.databaseManager.GetLastAtt(tmpP1, since);
-            if ( LastAtt == null ) 
+            var lastAtt = MainDbModel.databaseManager.GetLastAtt(person, since);
+            if ( lastAtt == null ) 
             {
-                FalconFacade.Instance.logInfo("verifyLastPersonAtt: " + tmpP1 + " since " + since, logger);
+                FalconFacade.Instance.logInfo("verifyLastPersonAtt: " + person + " since " + since, logger);
                 min_time_since_last_to_accept = 5;
                 return true;
             }
 
             // Throws if the stored time is not parseable.
-            var lDate = System.DateTime.Parse(LastAtt.time);
+            var lDate = System.DateTime.Parse(lastAtt.time);
             double diffInMinutes = (since - lDate).TotalMinutes;
 
             // The global setting wins, then the device value, then five. For example 0 globally, 3
