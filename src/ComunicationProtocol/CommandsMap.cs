@@ -15,13 +15,13 @@ namespace ComunicationProtocol
         /// <summary>
         /// The trailing space keeps "SET OPTIONS " from matching this prefix.
         /// </summary>
-        static string SET_OPTION2 = "SET OPTION ";
-        static string CLEAR_PHOTO2 = "CLEAR PHOTO";
-        static string CLEAR_DATA2 = "CLEAR DATA";
-        static string CLEAR_LOG2 = "CLEAR LOG";
-        static string REBOOT2 = "REBOOT";
-        static string CHECK2 = "CHECK";
-        static string INFO2 = "INFO";
+        static string SET_OPTION = "SET OPTION ";
+        static string CLEAR_PHOTO = "CLEAR PHOTO";
+        static string CLEAR_DATA = "CLEAR DATA";
+        static string CLEAR_LOG = "CLEAR LOG";
+        static string REBOOT = "REBOOT";
+        static string CHECK = "CHECK";
+        static string INFO = "INFO";
         static string DATA_QUERY_USERINFO = "DATA QUERY USERINFO";
         static string DATA_DELETE_USERINFO = "DATA DELETE USERINFO";
         /// <summary>
@@ -31,9 +31,9 @@ namespace ComunicationProtocol
         static string DATA_DELETE_USER = "DATA DELETE user ";
         static string DATA_DEL_USER = "DATA DEL_USER";
         static string DATA_UPDATE_USERINFO = "DATA UPDATE USERINFO";
-        static string DATA_USER2 = "DATA USER";
+        static string DATA_USER = "DATA USER";
         static string DATA_UPDATE_FINGERTMP = "DATA UPDATE FINGERTMP";
-        static string DATA_FP2 = "DATA FP";
+        static string DATA_FP = "DATA FP";
 
         static string INSERT = "INSERT";
         static string DELETE = "DELETE";
@@ -62,11 +62,11 @@ namespace ComunicationProtocol
         internal static void init()
         {
             command = 1;
-            Dictionary<string, int> tmpInverseStateMap = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase); ;
-            addCommand(tmpInverseStateMap, Command.DATA_FP, DATA_FP2);
+            Dictionary<string, int> tmpInverseStateMap = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+            addCommand(tmpInverseStateMap, Command.DATA_FP, DATA_FP);
             addCommand(tmpInverseStateMap, Command.DATA_FP, DATA_UPDATE_FINGERTMP);
 
-            addCommand(tmpInverseStateMap, Command.DATA_USER, DATA_USER2);
+            addCommand(tmpInverseStateMap, Command.DATA_USER, DATA_USER);
             addCommand(tmpInverseStateMap, Command.DATA_USER, DATA_UPDATE_USERINFO);
 
             addCommand(tmpInverseStateMap, Command.DEL_USER, DATA_DEL_USER);
@@ -76,12 +76,12 @@ namespace ComunicationProtocol
             addCommand(tmpInverseStateMap, Command.QUERY_USER, DATA_QUERY_USERINFO);
 
 
-            addCommand(tmpInverseStateMap, Command.CLEAR_LOG, CLEAR_LOG2);
-            addCommand(tmpInverseStateMap, Command.CLEAR_DATA, CLEAR_DATA2);
-            addCommand(tmpInverseStateMap, Command.CLEAR_PHOTO, CLEAR_PHOTO2);
+            addCommand(tmpInverseStateMap, Command.CLEAR_LOG, CLEAR_LOG);
+            addCommand(tmpInverseStateMap, Command.CLEAR_DATA, CLEAR_DATA);
+            addCommand(tmpInverseStateMap, Command.CLEAR_PHOTO, CLEAR_PHOTO);
 
 
-            addCommand(tmpInverseStateMap, Command.SET_OPTION, SET_OPTION2);
+            addCommand(tmpInverseStateMap, Command.SET_OPTION, SET_OPTION);
 
             addCommand(tmpInverseStateMap, Command.INSERT, INSERT);
             addCommand(tmpInverseStateMap, Command.DELETE, DELETE);
@@ -100,9 +100,9 @@ namespace ComunicationProtocol
 
             addCommand(tmpInverseStateMap, Command.SET_OPTIONS, SET_OPTIONS);
 
-            addCommand(tmpInverseStateMap, Command.INFO, INFO2);
-            addCommand(tmpInverseStateMap, Command.CHECK, CHECK2);
-            addCommand(tmpInverseStateMap, Command.REBOOT, REBOOT2);
+            addCommand(tmpInverseStateMap, Command.INFO, INFO);
+            addCommand(tmpInverseStateMap, Command.CHECK, CHECK);
+            addCommand(tmpInverseStateMap, Command.REBOOT, REBOOT);
             inverseStateMap = tmpInverseStateMap;
         }
 

@@ -7,9 +7,9 @@ namespace ComunicationProtocol
     /// </summary>
     internal class ConceptServer
     {
-        public List<nov> news { get; set; }
+        public List<NewsItem> news { get; set; }
         public int result { get; set; }
-        public class nov
+        public class NewsItem
         {
             public string workcode { get; set; }
             public string name { get; set; }

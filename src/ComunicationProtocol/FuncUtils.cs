@@ -55,7 +55,6 @@ namespace ComunicationProtocol {
             byte[] stringAsBytes = null;
             if (!(template is null)) {
                 try {
-                    System.Text.Encoding.ASCII.GetBytes(template);
                     stringAsBytes = Convert.FromBase64String(template);
                 } catch (FormatException) {
                 }

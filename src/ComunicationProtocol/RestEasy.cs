@@ -65,9 +65,9 @@ namespace ComunicationProtocol {
                         using (var content = response.Content) {
                             StreamReader reader = new StreamReader(content.ReadAsStreamAsync().Result, Encoding.UTF8);
                             while (!reader.EndOfStream) {
-                                String response1 = reader.ReadLine();
-                                FalconFacade.Instance.logDebug(ctcOnlineUrl + " response:" + response1, logger);
-                                return response1;
+                                String line = reader.ReadLine();
+                                FalconFacade.Instance.logDebug(ctcOnlineUrl + " response:" + line, logger);
+                                return line;
                             }
                         }
                     }
@@ -120,9 +120,9 @@ namespace ComunicationProtocol {
                         FalconFacade.Instance.logDebug(ctcOnlineUrl, logger);
 
                         while (!reader.EndOfStream) {
-                            String response1 = reader.ReadLine();
-                            FalconFacade.Instance.logTrace(response1, null);
-                            result.Add(response1);
+                            String line = reader.ReadLine();
+                            FalconFacade.Instance.logTrace(line, null);
+                            result.Add(line);
                         }
                     }
                 }
@@ -184,9 +184,9 @@ namespace ComunicationProtocol {
                     while ((val = reader.Read()) >= 0) {
                         responseString.Append((char)val);
                     }
-                    string response1 = responseString.ToString();
-                    FalconFacade.Instance.logDebug(" response:" + response1, logger);
-                    return response1;
+                    string body = responseString.ToString();
+                    FalconFacade.Instance.logDebug(" response:" + body, logger);
+                    return body;
                 }
             }
         }
@@ -210,9 +210,9 @@ namespace ComunicationProtocol {
                         FalconFacade.Instance.logDebug(ctcOnlineUrl + " request:" + postDataP, logger);
 
                         while (!reader.EndOfStream) {
-                            String response1 = reader.ReadLine();
-                            FalconFacade.Instance.logDebug(" response:" + response1, logger);
-                            result.Add(response1);
+                            String line = reader.ReadLine();
+                            FalconFacade.Instance.logDebug(" response:" + line, logger);
+                            result.Add(line);
                         }
                     }
                 }

@@ -67,9 +67,7 @@ namespace FalconAndroid
                 return false;
             }
             var shortVersion = releaseDetails.ShortVersion;
-            var version = releaseDetails.Version;
             var releaseNotes = releaseDetails.ReleaseNotes;
-            var releaseNotesUrl = releaseDetails.ReleaseNotesUrl;
             var title = "Version " + shortVersion + " available!";
             Task customDialog;
 

@@ -111,15 +111,15 @@ namespace FalconAndroid
                                 return;
                             }
                             Msg.Send(this, GetString(Resource.String.CheckingRegisteredUser), ToastLength.Long, logger);
-                            JObject ob = await FalconFacade.Instance.isTrainedAsync(employ);
-                            if (ob == null)
+                            JObject jobjTrained = await FalconFacade.Instance.isTrainedAsync(employ);
+                            if (jobjTrained == null)
                             {
                                 Msg.Send(this, GetString(Resource.String.CheckInternetConn), ToastLength.Long, logger);
                                 return;
                             }
-                            else if (ob["status"].ToString() == "SUCCESS")
+                            else if (jobjTrained["status"].ToString() == "SUCCESS")
                             {
-                                if (ob.Value<Boolean>("trained") == true)
+                                if (jobjTrained.Value<Boolean>("trained") == true)
                                 {
                                     Msg.Send(this, "Usted ya se encuentra enrolado", ToastLength.Long, logger);
                                     Android.Content.Intent intentM = new Android.Content.Intent(this, typeof(MainActivity));

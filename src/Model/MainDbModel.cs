@@ -15,7 +15,7 @@ namespace Model
     /// </summary>
     public class MainDbModel
     {
-        new private static NLog.Logger logger = NLog.LogManager.GetCurrentClassLogger();
+        private static NLog.Logger logger = NLog.LogManager.GetCurrentClassLogger();
 
         public static Database databaseManager;
 

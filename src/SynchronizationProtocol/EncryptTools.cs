@@ -11,7 +11,7 @@ namespace SynchronizationProtocol
 
         public static string randomkey(int length, int type = 0)
         {
-            String[] a ={ "01234567890",
+            String[] alphabets ={ "01234567890",
                         "abcdefghijklmnopqrstuvwxyz",
                         "ABCDEFGHIJKLMNOPQRSTUVWXYZ",
                         "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz",
@@ -27,9 +27,9 @@ namespace SynchronizationProtocol
                 {
 
                     r.GetBytes(buffer);
-                    int f = (int)(BitConverter.ToUInt32(buffer, 0) % (uint)(a[type].Length - 1));
+                    int f = (int)(BitConverter.ToUInt32(buffer, 0) % (uint)(alphabets[type].Length - 1));
 
-                    result += a[type][f];
+                    result += alphabets[type][f];
 
                 }
             }
@@ -48,48 +48,48 @@ namespace SynchronizationProtocol
         /// <summary>
         /// Decrypt the text
         /// </summary>
-        public static string decrypt3DES(string neqs, string token2)
+        public static string decrypt3DES(string text, string token)
         {
-            byte[] key = System.Text.Encoding.UTF8.GetBytes(token2);
+            byte[] key = System.Text.Encoding.UTF8.GetBytes(token);
             using TripleDES tDESalg = TripleDES.Create();
             byte[] Iv = null;
-            string neqsText = string.Empty;
-            if (!string.IsNullOrEmpty(neqs))
+            string clearText = string.Empty;
+            if (!string.IsNullOrEmpty(text))
             {
                 Iv = System.Text.Encoding.UTF8.GetBytes(System.Text.Encoding.ASCII.GetString(tDESalg.IV));
                 tDESalg.Mode = System.Security.Cryptography.CipherMode.ECB;
                 tDESalg.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
-                using MemoryStream ms = new MemoryStream(Convert.FromBase64String(neqs));
+                using MemoryStream ms = new MemoryStream(Convert.FromBase64String(text));
                 using CryptoStream cs = new CryptoStream(ms, tDESalg.CreateDecryptor(key, Iv), CryptoStreamMode.Read);
                 using StreamReader reader = new StreamReader(cs);
-                neqsText = reader.ReadToEnd();
+                clearText = reader.ReadToEnd();
             }
-            return neqsText;
+            return clearText;
         }
 
         /// <summary>
         /// Encrypt the text
         /// </summary>
-        /// <param name="neqs">string</param>
-        public static string encrypt3DES(string neqs, string token)
+        /// <param name="text">string</param>
+        public static string encrypt3DES(string text, string token)
         {
             byte[] key = Encoding.UTF8.GetBytes(token);
             using TripleDES tDESalg = TripleDES.Create();
             tDESalg.Mode = System.Security.Cryptography.CipherMode.ECB;
             tDESalg.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
             byte[] Iv = null;
-            string neqsEncrypted = string.Empty;
+            string encryptedText = string.Empty;
 
-            if (!string.IsNullOrEmpty(neqs))
+            if (!string.IsNullOrEmpty(text))
             {
-                byte[] chavedata = Encoding.UTF8.GetBytes(neqs);
+                byte[] textBytes = Encoding.UTF8.GetBytes(text);
                 using MemoryStream ms = new MemoryStream();
                 using CryptoStream cs = new CryptoStream(ms, tDESalg.CreateEncryptor(key, Iv), CryptoStreamMode.Write);
-                cs.Write(chavedata, 0, chavedata.Length);
+                cs.Write(textBytes, 0, textBytes.Length);
                 cs.FlushFinalBlock();
-                neqsEncrypted = Convert.ToBase64String(ms.ToArray());
+                encryptedText = Convert.ToBase64String(ms.ToArray());
             }
-            return neqsEncrypted;
+            return encryptedText;
         }
 
         #endregion

@@ -52,7 +52,6 @@ namespace FalconMobile.webConnection
 			request.AddFile("file", path, "audio/wav");
 			IRestResponse response = client.Execute(request);
 			String content = response.Content;
-			ResponseStatus responseStatus = response.ResponseStatus;
 			return JObject.Parse(content);
 		}
 		public JObject verify(String path, String session, String speaker)

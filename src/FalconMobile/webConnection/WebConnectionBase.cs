@@ -79,7 +79,6 @@ namespace FalconMobile.webConnection
 		{
 			IRestResponse response = client.Execute(request);
 			string content = response.Content;
-			ResponseStatus responseStatus = response.ResponseStatus;
 			logger.Debug(method + " response = " + content);
 			if (content.Equals(""))
 			{
