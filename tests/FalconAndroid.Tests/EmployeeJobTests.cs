@@ -5,7 +5,7 @@ using Xunit;
 namespace FalconAndroid.Tests
 {
     /// <summary>
-    /// Enrolment by phone, the employee list and marking (issue 6), against the server stand-in.
+    /// Enrolment by phone, the employee list and marking, against the server stand-in.
     /// </summary>
     public class EmployeeJobTests : AppTest
     {

@@ -7,7 +7,7 @@ using Xunit;
 namespace FalconAndroid.Tests
 {
     /// <summary>
-    /// First start, the main screen, its menu and the device checks (issue 3).
+    /// First start, the main screen, its menu and the device checks.
     /// </summary>
     public class MainScreenTests : AppTest
     {

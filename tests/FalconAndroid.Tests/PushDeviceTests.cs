@@ -7,7 +7,7 @@ using Xunit;
 namespace FalconAndroid.Tests
 {
     /// <summary>
-    /// A phone set up as a push device, in step with the iclock server stand-in (issue 5).
+    /// A phone set up as a push device, in step with the iclock server stand-in.
     /// </summary>
     public class PushDeviceTests : AppTest
     {
