@@ -92,7 +92,7 @@ namespace FalconAndroid
 
                 // Awaited only after the screen is set up, because OnStart and OnResume run as
                 // soon as this method first waits.
-                var available = await CrossFingerprint.Current.GetAvailabilityAsync();
+                await CrossFingerprint.Current.GetAvailabilityAsync();
 
             }catch(Exception e)
             {

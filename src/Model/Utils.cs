@@ -21,7 +21,7 @@ namespace Model
         {
             using (MD5 md5Hash = MD5.Create())
             {
-                return GetMd5Hash(md5Hash, text);
+                return GetHexHash(md5Hash, text);
             }
         }
 
@@ -33,13 +33,13 @@ namespace Model
         {
             using (HashAlgorithm sha1Hash = SHA1.Create())
             {
-                return GetMd5Hash(sha1Hash, text);
+                return GetHexHash(sha1Hash, text);
             }
         }
 
 
 
-        public static string GetMd5Hash(HashAlgorithm hashAlgorithm, string input)
+        public static string GetHexHash(HashAlgorithm hashAlgorithm, string input)
         {
             if (input == null || input.Trim().Length == 0)
             {
